@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace TPS8.Module.BusinessObjects {
+    /// <summary>
+    /// Describes how objects of type T are built from import columns.
+    /// </summary>
+    public interface IObjectImport<T> {
+        IList<ImportColumn> ColumnInfo { get; }
+        void ResetFields();
+        T CreateObject();
+        Type ObjectType {get;}
+    }
+}

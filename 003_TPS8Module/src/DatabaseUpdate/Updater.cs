@@ -1,0 +1,420 @@
+using System;
+using System.Linq;
+using DevExpress.ExpressApp;
+using DevExpress.Xpo;
+
+using DevExpress.ExpressApp.StateMachine;
+using DevExpress.Data.Filtering;
+using DevExpress.ExpressApp.StateMachine.Xpo;
+using DevExpress.ExpressApp.StateMachine.Utils;
+using DevExpress.ExpressApp.Utils;
+using DevExpress.ExpressApp.Updating;
+using TPS8.Module.BusinessObjects;
+using DevExpress.ExpressApp.Security;
+using System.Collections.Generic;
+
+namespace TPS8.Module.DatabaseUpdate {
+    public class Updater : ModuleUpdater {
+        public Updater(IObjectSpace objectSpace, Version currentDBVersion) :
+            base(objectSpace, currentDBVersion) {
+        }
+        Random rnd = null;
+
+        /// <summary>
+        /// Order matters: SKUs need brands, companies need channels, states need workflow statuses,
+        /// and the promo needs terms, companies and SKUs.
+        /// </summary>
+        public override void UpdateDatabaseAfterUpdateSchema() {
+            base.UpdateDatabaseAfterUpdateSchema();
+
+            // The seed is the current millisecond (0 to 999), so the SKU and company counts and
+            // the uplift volumes differ between databases.
+            rnd = new Random(DateTime.Now.Millisecond);
+            CreateUser();
+            CreateBrand();
+            CreateSku();
+            CreateTerm();
+            CreateChannel();
+            CreateCompany();
+            CreateWorkflowStatus();
+            CreateStateMachine();
+            CreatePromo();
+        }
+
+        /// <summary>
+        /// Builds one demo promo with a setup term, two companies, three SKUs and daily volumes for
+        /// each SKU and company.
+        /// </summary>
+        void CreatePromo() {
+            List<Promo> ls = base.ObjectSpace.GetObjects<Promo>().ToList();
+            // Runs only when no promo exists, so a database with any promo gets no demo.
+            if (ls.Count == 0) {
+                Promo p = base.ObjectSpace.CreateObject<Promo>();
+
+                // The month is not zero-padded, so March gives "M3".
+                p.PromoCode = string.Format("P{0}-M{1}", DateTime.Now.Year, DateTime.Now.Month);
+                p.Description = "annual promotion";
+                p.StartDate = DateTime.Today.AddDays(5);
+                // The end date is 30 days after a start date five days from today.
+                p.EndDate = p.StartDate.AddDays(30);
+
+                PromoTerm pterm = base.ObjectSpace.CreateObject<PromoTerm>();
+                pterm.Scope = TermScope.Setup;
+                // Relies on the Setup term created by CreateTerm; -4000 replaces that term's
+                // default of -2500 for this promo.
+                pterm.Term = base.ObjectSpace.FindObject<Term>(new BinaryOperator("Scope", TermScope.Setup));
+                pterm.Value = -4000.00;
+                pterm.Description = "2 Pages leaflet x 3000";
+                p.PromoTerms.Add(pterm);
+
+                List<Company> cs = base.ObjectSpace.GetObjects<Company>().ToList();
+                // Needs at least two companies; CreateCompany makes 2 to 20 per channel, so this
+                // holds after it runs.
+                for (int i = 0; i < 2; i++) p.Companies.Add(cs[i]);
+
+                IList<Sku> lists = base.ObjectSpace.GetObjects<Sku>().ToList();
+                // Needs at least three SKUs; CreateSku makes 2 to 9 for each of the 8 brands, so
+                // at least 16 exist.
+                for (int i = 0; i < 3; i++) {
+                    PromoSku psku = base.ObjectSpace.CreateObject<PromoSku>();
+                    psku.Sku = lists[i];
+                    p.PromoSkus.Add(psku);
+
+                    // Both ends are included, so 31 days; 3 SKUs x 31 days x 2 companies gives 186
+                    // volume rows.
+                    for (DateTime dt = p.StartDate; dt <= p.EndDate; dt = dt.AddDays(1)) {
+                        foreach (Company c in p.Companies) {
+                            PromoSkuVol ps = base.ObjectSpace.CreateObject<PromoSkuVol>();
+                            ps.Company = c;
+                            ps.Date = dt;
+                            // The upper bound is exclusive, so uplift is 100 to 999 against a
+                            // fixed base of 200.
+                            ps.UpliftVol = rnd.Next(100, 1000);
+                            ps.BaseVol = 200;
+                            psku.Vols.Add(ps);
+                        }
+                    }
+                }
+            }
+            base.ObjectSpace.CommitChanges();
+        }
+
+        /// <summary>
+        /// Each role and user is created only when its lookup finds nothing, so reruns keep
+        /// existing accounts and passwords.
+        /// </summary>
+        void CreateUser() {
+            // Create admin role.
+            Role adminRole = base.ObjectSpace.FindObject<Role>(new BinaryOperator("Name", SecurityStrategy.AdministratorRoleName));
+            if (adminRole == null) {
+                adminRole = base.ObjectSpace.CreateObject<Role>();
+                adminRole.Name = SecurityStrategy.AdministratorRoleName;
+                adminRole.Email = "Administrators@tradeapp.example";
+                adminRole.IsAdministrative = true;
+            }
+
+            Role userRole = base.ObjectSpace.FindObject<Role>(new BinaryOperator("Name", "UserRole"));
+            if (userRole == null) {
+                userRole = base.ObjectSpace.CreateObject<Role>();
+                userRole.Email = "ALL_Users@consultfirm.example";
+                userRole.Name = "UserRole";
+            }
+
+            User user0 = base.ObjectSpace.FindObject<User>(new BinaryOperator("UserName", "Admin"));
+            if (user0 == null) {
+                user0 = base.ObjectSpace.CreateObject<User>();
+                user0.UserName = "admin";
+                user0.Email = "admin@tradeapp.example";
+                // Set a password. If a password is not assigned, the user cannot log in into the application.
+                user0.SetPassword("admin");
+                user0.Roles.Add(adminRole);
+            }
+            User user1 = base.ObjectSpace.FindObject<User>(new BinaryOperator("UserName", "User"));
+            if (user1 == null) {
+                user1 = base.ObjectSpace.CreateObject<User>();
+                user1.UserName = "user";
+                user1.Email = "user@tradeapp.example";
+                // Set a password. If a password is not assigned, the user cannot log in into the application.
+                user1.SetPassword("user");
+                user1.Roles.Add(userRole);
+            }
+            base.ObjectSpace.CommitChanges(); //This line persists created object(s).
+        }
+
+        /// <summary>
+        /// Brands are matched by exact name; existing ones are left as they are.
+        /// </summary>
+        void CreateBrand() {
+            string[] ss = new string[] { "Kraft", "NesCafe", "白蘭氏", 
+                "Mars", "m&m", "Jello", "Campbell's", "Pringles" };
+            foreach (string s in ss) {
+                Brand dsc = base.ObjectSpace.FindObject<Brand>(new BinaryOperator("BrandName", s));
+
+                if (dsc == null) {
+                    dsc = base.ObjectSpace.CreateObject<Brand>();
+                    dsc.BrandName = s;
+                }
+            }
+            base.ObjectSpace.CommitChanges();
+        }
+
+        void CreateSku() {
+            var query=base.ObjectSpace.GetObjects<Brand>().ToList();
+            foreach (var i in query) {
+                // Quotes are doubled so the apostrophe in "Campbell's" stays inside the criteria
+                // literal. A brand with any SKU code starting with its name gets no new SKUs.
+                Sku sku = base.ObjectSpace.FindObject<Sku>(CriteriaOperator.Parse("SkuCode like '" + i.BrandName.Replace("'", "''") + "%'"));
+                if (sku == null) {
+                    // Upper bound exclusive: 2 to 9 SKUs per brand.
+                    int n = rnd.Next(2, 10);
+                    for (int j = 1; j <= n; j++) {
+                        // For example "Mars - Sku001"; the three-digit suffix keeps codes sorting
+                        // in order up to 999.
+                        string s = string.Format("{0} - Sku{1}", i.BrandName, j.ToString("000"));
+                        Sku sk = base.ObjectSpace.FindObject<Sku>(new BinaryOperator("SkuCode", s));
+                        sk = base.ObjectSpace.CreateObject<Sku>();
+                        sk.Brand = i;
+                        sk.SkuCode = s;
+                        sk.Description = sk.SkuCode;
+                    }
+                }
+            }
+
+            base.ObjectSpace.CommitChanges();
+        }
+
+        void CreateTerm() {
+            // One Term per scope value. The switch sets defaults for all five; a new enum value
+            // would get a Term with only Scope set.
+            foreach (TermScope ts in Enum.GetValues(typeof(TermScope))) {
+                Term t = base.ObjectSpace.FindObject<Term>(new BinaryOperator("Scope", ts));
+
+                if (t == null) {
+                    t = base.ObjectSpace.CreateObject<Term>();
+                    t.Scope = ts;
+                    switch (ts) {
+                        case TermScope.PerCase:
+                            t.Description = "12 Dollars Discount Per Case";
+                            // Discounts and rebates are stored as negative amounts; the onboard
+                            // fee below is positive.
+                            t.DefaultValue = -12;
+                            t.UOM = TermUOM.Dollars;
+                            break;
+                        case TermScope.PromoRebate:
+                            t.Description = "10,000 Dollars Bonus";
+                            t.DefaultValue = -10000;
+                            t.UOM = TermUOM.Dollars;
+                            break;
+                        case TermScope.RetailRebate:
+                            t.Description = "0.25 Dollars Discount Per Unit";
+                            t.DefaultValue = -0.25;
+                            t.UOM = TermUOM.Dollars;
+                            break;
+                        case TermScope.Setup:
+                            t.Description = "1 Page Leaflet x 4000";
+                            t.DefaultValue = -2500.00;
+                            t.UOM = TermUOM.Dollars;
+                            break;
+                        case TermScope.Upfront:
+                            t.Description = "Distributor Onboard Fee";
+                            t.DefaultValue = 10000.00;
+                            t.UOM = TermUOM.Dollars;
+                            break;
+                    }
+                }
+                base.ObjectSpace.CommitChanges();
+            }
+        }
+
+        void CreateChannel() {
+            string[] ss = new string[] { "WholeSales", 
+                "Direct Sales", "Retail Sales", "Events", 
+                "On Line Sales", "Mail Order Sales", "Sales Reps/Agents"};
+            foreach (string s in ss) {
+                GroupOperator go = new GroupOperator();
+                go.Operands.Add(new BinaryOperator("Name", s));
+                Channel dsc = base.ObjectSpace.FindObject<Channel>(go);
+
+                if (dsc == null) {
+                    dsc = base.ObjectSpace.CreateObject<Channel>();
+                    dsc.Name = s;
+                    dsc.Description = s;
+
+                }
+
+            }
+            base.ObjectSpace.CommitChanges();
+        }
+
+        void CreateCompany() {
+            var query = base.ObjectSpace.GetObjects<Channel>().ToList();
+
+            foreach (var i in query) {
+                // The parameter gives a prefix match; any company named after this channel skips
+                // the whole channel.
+                Company cp = base.ObjectSpace.FindObject<Company>(CriteriaOperator.Parse("Name like ?", i.Name + "%"));
+                if (cp == null) {
+                    // Next gives 1 to 19 and the loop starts at 0, so each channel gets 2 to 20
+                    // companies, for example "Events - Company000".
+                    int n = rnd.Next(1, 20);
+                    for (int j = 0; j <= n; j++) {
+                        Company c = base.ObjectSpace.CreateObject<Company>();
+                        c.Name = i.Name + " - Company" + j.ToString("000");
+                        i.Companies.Add(c);
+                    }
+                }
+
+            }
+
+            base.ObjectSpace.CommitChanges();
+        }
+
+        void CreateWorkflowStatus() {
+            string[][] originalValues = new string[][]{
+                new string[]{"Draft", "Initial Proposal."}, 
+                new string[] {"Approved", "Approved by Manager."},
+                new string[] {"Cancelled", "Cancelled."},
+                new string[] {"Running", "Promotion in progress."},
+                new string[] {"Completed", "Promotion finished."},
+                new string[] {"Reviewed", "Performance Reviewed."},
+                new string[] {"Archived", "Archived"},
+                new string[] {"Active", "Active"},
+                new string[] {"Inactive", "Inactive"}};
+
+            var dataOriginal = base.ObjectSpace.GetObjects<WorkflowStatus>().ToList();
+
+            // Seeds only an empty table; a partial set is not completed.
+            if (dataOriginal.Count == 0) {
+                for (int i = 0; i < originalValues.GetLength(0); i++) {
+                    WorkflowStatus wfs = base.ObjectSpace.CreateObject<WorkflowStatus>();
+                    wfs.Status = originalValues[i][0];
+                    wfs.Description = originalValues[i][1];
+                }
+            }
+            base.ObjectSpace.CommitChanges();
+        }
+
+        /// <summary>
+        /// Creates shared states, then a Promo machine and a Sku machine. Must run after
+        /// CreateWorkflowStatus so each state's marker finds its status.
+        /// </summary>
+        void CreateStateMachine() {
+            // create few states
+            string[] statuses = new string[] { 
+                "Draft", 
+                "Approved",
+                "Running",
+                "Cancelled",
+                "Completed",
+                "Reviewed",
+                "Archived",
+                "Active",
+                "Inactive"
+            };
+
+            // States are created only when none exist at all. These names must match the Status
+            // values seeded by CreateWorkflowStatus.
+            if (base.ObjectSpace.FindObject<XpoState>(null) == null) {
+                foreach (string s in statuses) {
+                    WorkflowStatus wfs = base.ObjectSpace.FindObject<WorkflowStatus>(CriteriaOperator.Parse(string.Format("Status = '{0}'", s)));
+                    XpoState xs = base.ObjectSpace.CreateObject<XpoState>();
+                    xs.Caption = s;
+                    // The marker links the state to the WorkflowStatus with the same name.
+                    xs.Marker = new MarkerObject(wfs);
+                }
+            }
+
+
+            XpoStateMachine xsm = base.ObjectSpace.FindObject<XpoStateMachine>(CriteriaOperator.Parse("Name = 'Promo Status'"));
+            if (xsm == null) {
+                // create default XpoStateMachine for Promo.
+                xsm = base.ObjectSpace.CreateObject<XpoStateMachine>();
+                xsm.Name = "Promo Status";
+                xsm.TargetObjectType = typeof(Promo);
+                // Promo must expose a "Status" property for the machine to drive.
+                xsm.StatePropertyName = new StringObject("Status");
+                xsm.Active = true;
+                xsm.ExpandActionsInDetailView = true;
+                
+                string[] cs0 = new string[] { 
+                    "Draft",
+                    "Approved",
+                    "Running",
+                    "Cancelled",
+                    "Completed",
+                    "Reviewed",
+                    "Archived"
+                };
+
+
+                foreach (string s in cs0) {
+                    // Each caption must already exist as a state; a missing one leaves state null
+                    // and the next line throws.
+                    XpoState state = base.ObjectSpace.FindObject<XpoState>(CriteriaOperator.Parse("Caption = '" + s + "'"));
+                    xsm.States.Add(state);
+                    if (state.Caption == "Draft") xsm.StartState = state;
+                }
+
+                // setup all possible transitions between states.
+                XpoState p0 = xsm.States.First(c => c.Caption == "Draft");
+                XpoState p1 = xsm.States.First(c => c.Caption == "Approved");
+                XpoState p2 = xsm.States.First(c => c.Caption == "Running");
+                XpoState p3 = xsm.States.First(c => c.Caption == "Cancelled");
+                XpoState p4 = xsm.States.First(c => c.Caption == "Completed");
+                XpoState p5 = xsm.States.First(c => c.Caption == "Reviewed");
+                XpoState p6 = xsm.States.First(c => c.Caption == "Archived");
+
+                // Draft to Approved or Cancelled, Approved to Running or Cancelled, Running to
+                // Completed, Completed to Reviewed or Archived, Reviewed and Cancelled to
+                // Archived. Archived has no way out. The last argument numbers the transitions of
+                // each source state.
+                p0.AddTransition(p1, p1.Caption, 0);
+                p0.AddTransition(p3, p3.Caption, 1);
+                p1.AddTransition(p2, p2.Caption, 0);
+                p1.AddTransition(p3, p3.Caption, 1);
+                p2.AddTransition(p4, p4.Caption, 0);
+                p4.AddTransition(p5, p5.Caption, 0);
+                p4.AddTransition(p6, p6.Caption, 1);
+                p5.AddTransition(p6, p6.Caption, 0);
+                p3.AddTransition(p6, p6.Caption, 0);
+
+            }
+
+            XpoStateMachine xsm1 = base.ObjectSpace.FindObject<XpoStateMachine>(CriteriaOperator.Parse("Name = 'Sku Status'"));
+            if (xsm1 == null) {
+                // create default XpoStateMachine for Sku.
+                xsm1 = base.ObjectSpace.CreateObject<XpoStateMachine>();
+                xsm1.Name = "Sku Status";
+                xsm1.TargetObjectType = typeof(Sku);
+                xsm1.StatePropertyName = new StringObject("Status");
+                xsm1.Active = true;
+                xsm1.ExpandActionsInDetailView = true;
+                
+                string[] cs0 = new string[] { 
+                    "Active",
+                    "Inactive"
+                };
+
+                foreach (string s in cs0) {
+                    XpoState state = base.ObjectSpace.FindObject<XpoState>(CriteriaOperator.Parse("Caption = '" + s + "'"));
+                    xsm1.States.Add(state);
+                    if (state.Caption == "Active") xsm1.StartState = state;
+                }
+
+                // setup all possible transitions between states.
+                XpoState p0 = xsm1.States.First(c => c.Caption == "Active");
+                XpoState p1 = xsm1.States.First(c => c.Caption == "Inactive");
+
+                // Active and Inactive switch both ways, and new SKUs start Active.
+                p0.AddTransition(p1, p1.Caption, 0);
+                p1.AddTransition(p0, p0.Caption, 0);
+            }
+            // One commit saves the states, both machines and all transitions together.
+            base.ObjectSpace.CommitChanges();
+        }
+
+        public override void UpdateDatabaseBeforeUpdateSchema() {
+            base.UpdateDatabaseBeforeUpdateSchema();
+        }
+    }
+}
