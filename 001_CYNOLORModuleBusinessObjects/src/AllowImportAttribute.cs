@@ -23,4 +23,11 @@ namespace CYNOLOR.Module.BusinessObjects {
 
         public int Index { get; set; }
     }
+
+    /// <summary>
+    /// Named index values for AllowImport marks.
+    /// </summary>
+    public static class ImportUsageType {
+        public const int Allow = 1;
+    }
 }
