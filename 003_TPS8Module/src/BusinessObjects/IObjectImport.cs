@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ImportColumn = CYNOLOR.Module.BusinessObjects.ColumnInfo;
 
 namespace TPS8.Module.BusinessObjects {
     /// <summary>

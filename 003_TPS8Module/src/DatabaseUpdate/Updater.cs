@@ -322,6 +322,8 @@ namespace TPS8.Module.DatabaseUpdate {
                     // The marker links the state to the WorkflowStatus with the same name.
                     xs.Marker = new MarkerObject(wfs);
                 }
+                // The machines below find their states by query, which sees committed objects only.
+                base.ObjectSpace.CommitChanges();
             }
 
 
@@ -409,7 +411,7 @@ namespace TPS8.Module.DatabaseUpdate {
                 p0.AddTransition(p1, p1.Caption, 0);
                 p1.AddTransition(p0, p0.Caption, 0);
             }
-            // One commit saves the states, both machines and all transitions together.
+            // One commit saves both machines and all transitions together.
             base.ObjectSpace.CommitChanges();
         }
 
