@@ -58,6 +58,49 @@ namespace CYNOLOR.Module.Win.Controllers
 			dsPromoSkuVols.DataSource = Promo.PromoVols;
 		}
 
+		/// <summary>
+		/// Takes the pivot control, builds its fields over the promotion's volume lines and binds
+		/// them. The four date fields share the "Date" column and differ only in group interval.
+		/// </summary>
+		private void VolumePivotGrid_ControlCreated(object sender, EventArgs e)
+		{
+			pivotGrid = View.FindItem("VolumePivotGrid").Control as XafPivotGridControl;
+			MonthField = new PivotGridField("Date", PivotArea.RowArea);
+			MonthField.GroupInterval = PivotGroupInterval.DateMonth;
+			MonthField.Caption = "Month";
+			WeekOfYearField = new PivotGridField("Date", PivotArea.RowArea);
+			WeekOfYearField.GroupInterval = PivotGroupInterval.DateWeekOfYear;
+			WeekOfYearField.Caption = "Week of Year";
+			QuarterField = new PivotGridField("Date", PivotArea.RowArea);
+			QuarterField.GroupInterval = PivotGroupInterval.DateQuarter;
+			QuarterField.Caption = "Quarter";
+			DateField = new PivotGridField("Date", PivotArea.RowArea);
+			DateField.GroupInterval = PivotGroupInterval.DateDay;
+			DateField.Caption = "Date";
+			CustomerField = new PivotGridField("Customer", PivotArea.RowArea);
+			CustomerField.Caption = "Customer";
+			PromoField = new PivotGridField("Promo", PivotArea.ColumnArea);
+			PromoField.Caption = "Promo";
+			BrandField = new PivotGridField("Sku.Brand", PivotArea.ColumnArea);
+			BrandField.Caption = "Brand";
+			SkuField = new PivotGridField("Sku", PivotArea.ColumnArea);
+			SkuField.Caption = "Sku";
+			UpliftVolField = new PivotGridField("Uplift", PivotArea.DataArea);
+			SetFieldFormat("Uplift", UpliftVolField, DevExpress.Utils.FormatType.Numeric, "0,0.00");
+			CannVolField = new PivotGridField("CANN", PivotArea.DataArea);
+			SetFieldFormat("CANN", CannVolField, DevExpress.Utils.FormatType.Numeric, "0,0.00");
+			PPDVolField = new PivotGridField("PPD", PivotArea.DataArea);
+			SetFieldFormat("PPD", PPDVolField, DevExpress.Utils.FormatType.Numeric, "0,0.00");
+
+			// Only the grouping fields are moved by the layout actions; the value fields stay in
+			// the data area.
+			PivotGridFieldGroupingList.AddRange(new PivotGridField[] { QuarterField, MonthField, WeekOfYearField, DateField, PromoField, BrandField, SkuField, CustomerField });
+			PivotGridFieldValueList.AddRange(new PivotGridField[] { UpliftVolField, CannVolField, PPDVolField });
+			pivotGrid.Fields.AddRange(PivotGridFieldGroupingList.ToArray());
+			pivotGrid.Fields.AddRange(PivotGridFieldValueList.ToArray());
+			pivotGrid.DataSource = dsPromoSkuVols;
+		}
+
 		private void Promo_KPIChanged(object sender, EventArgs e)
 		{
 			// The pivot grid may not have been created yet when KPIs change.
