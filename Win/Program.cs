@@ -11,7 +11,7 @@ namespace TradePromotion.Win
         public TradePromotionApplication()
         {
             Modules.Add(new CYNOLOR.Module.Win.CYNOLORWinModule());
-            Modules.Add(new TPS8.Module.TPS8Module());
+            Modules.Add(new TPS8.Module.Win.TPS8WinModule());
         }
     }
 

@@ -148,6 +148,7 @@ namespace DevExpress.ExpressApp
 
         protected void RegisterActions(IContainer components)
         {
+            if (components == null) return;
             foreach (var action in components.Components.OfType<ActionBase>()) { action.Controller = this; Actions.Add(action); }
         }
 

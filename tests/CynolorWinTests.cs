@@ -32,7 +32,7 @@ namespace Tests
             };
             timer.Start();
             application.Start();
-            Assert.Equal(new[] { "CYNOLOR", "TPS8" }, groups);
+            Assert.Equal(new[] { "CYNOLOR", "TPS8", "DataImport" }, groups);
             Assert.Equal(3, Ui.Grid(Ui.Navigate(application, Ns + "Sku")).Rows.Count);
             Assert.Equal(80, Ui.Grid(Ui.Navigate(application, Ns + "Trade")).Rows.Count);
             Assert.Equal(2, Ui.Grid(Ui.Navigate(application, Ns + "PriceList")).Rows.Count);

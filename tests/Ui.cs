@@ -6,6 +6,7 @@ using DevExpress.ExpressApp.Win;
 using DevExpress.XtraEditors;
 using TradePromotion.Win;
 using Xunit;
+using Timer = System.Windows.Forms.Timer;
 using View = DevExpress.ExpressApp.View;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -51,9 +52,47 @@ namespace Tests
             foreach (var text in texts) list.SetItemChecked(shown.IndexOf(text), true);
         }
 
-        public static DataGridView Grid(Control owner)
+        public static DataGridView Grid(Control owner) { return Find<DataGridView>(owner); }
+
+        public static T Find<T>(Control owner) where T : Control
         {
-            return owner as DataGridView ?? owner.Controls.Cast<Control>().Select(Grid).FirstOrDefault(g => g != null);
+            return owner as T ?? owner.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
+        }
+
+        public static void Press(Control owner, string caption)
+        {
+            owner.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).OfType<Button>().First(b => b.Text == caption).PerformClick();
+        }
+
+        static Exception failure;
+        static readonly System.Collections.Generic.List<Tuple<Timer, bool>> waiting = new System.Collections.Generic.List<Tuple<Timer, bool>>();
+
+        /// <summary>Acts on the next modal form that fits, from inside its own message loop.</summary>
+        public static void WhenShown(Func<Form, bool> fits, Action<Form> act, bool optional = false)
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && fits(f));
+                if (form == null) return;
+                timer.Stop();
+                try { act(form); }
+                catch (Exception ex) { failure = failure ?? ex; form.Close(); }
+            };
+            waiting.Add(Tuple.Create(timer, optional));
+            timer.Start();
+        }
+
+        /// <summary>Stops the waits; throws what failed in a dialog, or that a dialog never showed.</summary>
+        public static void Rethrow()
+        {
+            var missed = waiting.Any(w => w.Item1.Enabled && !w.Item2);
+            waiting.ForEach(w => w.Item1.Dispose());
+            waiting.Clear();
+            var ex = failure;
+            failure = null;
+            if (ex != null) throw new Exception("In a dialog", ex);
+            if (missed) throw new Exception("A dialog did not show");
         }
 
         public static void Select(View view, Func<DataGridViewRow, bool> row)

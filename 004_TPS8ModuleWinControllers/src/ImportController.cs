@@ -10,6 +10,7 @@ using DevExpress.Persistent.Base;
 using DevExpress.ExpressApp.SystemModule;
 using TPS8.Module.Win.Editors;
 using TPS8.Module.BusinessObjects;
+using ImportColumn = CYNOLOR.Module.BusinessObjects.ColumnInfo;
 
 namespace TPS8.Module.Win.Controllers
 {

@@ -265,12 +265,12 @@ namespace TPS8.Module.Win.Controllers
         {
             var skusCc = (View as DetailView).GetItems<PropertyEditor>().Where(c => c.PropertyName == "Skus").First().Control as CheckedComboBoxEdit;
             var brandsCc = (View as DetailView).GetItems<PropertyEditor>().Where(c => c.PropertyName == "Brands").First().Control as CheckedComboBoxEdit;
-            dsSkus.Clear();
             var count = skusCc.Properties.Items.Count;
             var LastCheckedSkus = new List<Sku>();
             foreach (CheckedListBoxItem item in skusCc.Properties.Items)
                 if (item.CheckState == CheckState.Checked)
                     LastCheckedSkus.Add(item.Value as Sku);
+            dsSkus.Clear();
             foreach (CheckedListBoxItem item in brandsCc.Properties.Items)
             {
                 if (item.CheckState == CheckState.Checked)
@@ -342,23 +342,23 @@ namespace TPS8.Module.Win.Controllers
                 dsPromoSkuVols.Add(property);
             }
 
-            // VolType values without a case here leave the row untouched. Any VolType ProjectVol
-            // value falls into that group, since it has no case.
+            // VolType values without a case here leave the row untouched. VolType.Project falls
+            // into that group, since it has no case.
             switch (voltype)
             {
-                case VolType.ActualVol:
+                case VolType.Actual:
                     property.ActualVol = calculator(days, property.ActualVol, value);
                     break;
-                case VolType.BaseVol:
+                case VolType.Base:
                     property.BaseVol = calculator(days, property.BaseVol, value);
                     break;
-                case VolType.CannVol:
+                case VolType.Cann:
                     property.CannVol = calculator(days, property.CannVol, value);
                     break;
-                case VolType.PPDVol:
+                case VolType.PPD:
                     property.PPDVol = calculator(days, property.PPDVol, value);
                     break;
-                case VolType.UpliftVol:
+                case VolType.Uplift:
                     property.UpliftVol = calculator(days, property.UpliftVol, value);
                     break;
             }
