@@ -34,20 +34,17 @@ namespace DevExpress.Persistent.Base
 
     public class NavigationItemAttribute : Attribute
     {
-        public NavigationItemAttribute(string group) { Group = group; }
-        public string Group { get; private set; }
+        public NavigationItemAttribute(string group) { }
     }
 
     public class ToolTipAttribute : Attribute
     {
-        public ToolTipAttribute(string toolTip) { ToolTip = toolTip; }
-        public string ToolTip { get; private set; }
+        public ToolTipAttribute(string toolTip) { }
     }
 
     public class DataSourceCriteriaAttribute : Attribute
     {
-        public DataSourceCriteriaAttribute(string criteria) { DataSourceCriteria = criteria; }
-        public string DataSourceCriteria { get; private set; }
+        public DataSourceCriteriaAttribute(string criteria) { }
     }
 
     public class VisibleInListViewAttribute : Attribute
@@ -97,8 +94,7 @@ namespace DevExpress.Persistent.Validation
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RuleCriteriaAttribute : Attribute
     {
-        public RuleCriteriaAttribute(string id, DefaultContexts context, string criteria) { Criteria = criteria; }
-        public string Criteria { get; private set; }
+        public RuleCriteriaAttribute(string id, DefaultContexts context, string criteria) { }
         public string CustomMessageTemplate { get; set; }
     }
 
@@ -113,9 +109,7 @@ namespace DevExpress.ExpressApp.Model
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class ModelDefaultAttribute : Attribute
     {
-        public ModelDefaultAttribute(string propertyName, string propertyValue) { PropertyName = propertyName; PropertyValue = propertyValue; }
-        public string PropertyName { get; private set; }
-        public string PropertyValue { get; private set; }
+        public ModelDefaultAttribute(string propertyName, string propertyValue) { }
     }
 }
 
@@ -219,10 +213,8 @@ namespace DevExpress.ExpressApp.Updating
         protected ModuleUpdater(IObjectSpace objectSpace, Version currentDBVersion)
         {
             ObjectSpace = objectSpace;
-            CurrentDBVersion = currentDBVersion;
         }
         protected IObjectSpace ObjectSpace { get; private set; }
-        protected Version CurrentDBVersion { get; private set; }
         public virtual void UpdateDatabaseBeforeUpdateSchema() { }
         public virtual void UpdateDatabaseAfterUpdateSchema() { }
     }

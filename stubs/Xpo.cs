@@ -505,8 +505,7 @@ namespace DevExpress.Xpo
     public class PersistentAttribute : Attribute
     {
         public PersistentAttribute() { }
-        public PersistentAttribute(string mapTo) { MapTo = mapTo; }
-        public string MapTo { get; private set; }
+        public PersistentAttribute(string mapTo) { }
     }
 
     public class NonPersistentAttribute : Attribute { }
