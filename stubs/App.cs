@@ -180,7 +180,7 @@ namespace DevExpress.ExpressApp
             var view = CreateListView(objectSpace, type, new CollectionSource(objectSpace, type), true);
             var window = new WinWindow(view, Caption(type));
             var grid = ((GridListEditor)view.Editor).GridView;
-            view.AddButton("New", () => ShowDetailView(CreateObjectSpace().CreateObject(type), grid));
+            view.AddButton("New", () => ShowDetailView(CreateObjectSpace().CreateObject(type), view));
             view.AddButton("Open", () => OpenObject(view, view.CurrentObject));
             view.AddButton("Delete", () =>
             {
@@ -197,15 +197,20 @@ namespace DevExpress.ExpressApp
         {
             if (obj == null) return;
             var objectSpace = (XPObjectSpace)CreateObjectSpace();
-            ShowDetailView(objectSpace.Session.Query(obj.GetType(), new DevExpress.Data.Filtering.BinaryOperator("Oid", ((BaseObject)obj).Oid)).Single(), ((GridListEditor)list.Editor).GridView);
+            ShowDetailView(objectSpace.Session.Query(obj.GetType(), new DevExpress.Data.Filtering.BinaryOperator("Oid", ((BaseObject)obj).Oid)).Single(), list);
         }
 
-        WinWindow ShowDetailView(object obj, XafGridView list)
+        WinWindow ShowDetailView(object obj, ListView list)
         {
             var objectSpace = XPObjectSpace.FindObjectSpaceByObject(obj);
             var view = CreateDetailView(objectSpace, obj, true);
             var window = new WinWindow(view, Caption(obj.GetType()));
-            view.AddButton("Save", () => { objectSpace.CommitChanges(); list.RefreshData(); });
+            view.AddButton("Save", () =>
+            {
+                objectSpace.CommitChanges();
+                ((XPObjectSpace)list.ObjectSpace).Session.Identity.Clear(); // the list reads the saved values anew
+                ((GridListEditor)list.Editor).GridView.RefreshData();
+            });
             view.AddButton("Close", window.Close);
             window.Show();
             return window;

@@ -69,6 +69,7 @@ namespace Tests
             var edit = Ui.Click(list.View, "Open");
             Ui.Item<StringEdit>(edit.View, property).Text = "NEW-2";
             Ui.Click(edit.View, "Save");
+            Assert.Contains(Ui.Grid(list.View.Control).Rows.Cast<DataGridViewRow>(), r => Ui.Cell(r, property) == "NEW-2");
             var saved = Ui.Objects(application, edit.View.ObjectType).Cast<object>().Single(o => (string)o.GetType().GetProperty(property).GetValue(o) == "NEW-2");
             var lineType = lines == null ? null : saved.GetType().GetProperty(lines).PropertyType.GetGenericArguments()[0];
             if (lines != null) Assert.Single((System.Collections.IList)saved.GetType().GetProperty(lines).GetValue(saved));

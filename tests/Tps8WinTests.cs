@@ -150,9 +150,10 @@ namespace Tests
                 Ui.Check(brands, first.Brand.BrandName);
                 Assert.Equal(first.Brand.Skus.OrderBy(s => s.SkuCode), skus.Properties.Items.Select(i => i.Value));
                 Ui.Check(skus, first.SkuCode);
-                var other = ((Brand[])Ui.Objects(application, typeof(Brand)).Cast<Brand>().ToArray()).First(b => b.BrandName != first.Brand.BrandName).BrandName;
+                var held = p.PromoSkus.Select(x => x.Sku.SkuCode).ToList();
+                var other = Ui.Objects(application, typeof(Brand)).Cast<Brand>().First(b => b.BrandName != first.Brand.BrandName && b.Skus.Any(s => !held.Contains(s.SkuCode))).BrandName;
                 Ui.Check(brands, other);
-                var newSku = skus.Properties.Items.Select(i => (Sku)i.Value).First(s => s.Brand.BrandName == other);
+                var newSku = skus.Properties.Items.Select(i => (Sku)i.Value).First(s => s.Brand.BrandName == other && !held.Contains(s.SkuCode));
                 Assert.Equal(new[] { first }, skus.Properties.Items.Where(i => i.CheckState == CheckState.Checked).Select(i => i.Value));
                 Ui.Check(skus, newSku.SkuCode);
                 Ui.Check(Editor<CheckedComboBoxEdit>(view, "Companies"), p.Companies.Select(c => c.Name).ToArray());
