@@ -92,11 +92,6 @@ namespace Tests
             new[] { "Brand Sku", "Brand,Sku", "" }, new[] { "Customer Sku Date", "Customer,Sku,Date", "" },
         };
 
-        static string Area(XafPivotGridControl pivot, PivotArea area)
-        {
-            return string.Join(",", pivot.Fields.Where(f => f.Area == area).OrderBy(f => f.AreaIndex).Select(f => f.Caption));
-        }
-
         [Fact]
         public void Job10_VolumePlannerOnThePromotionScreen()
         {
@@ -150,8 +145,8 @@ namespace Tests
             foreach (var layout in Layouts)
             {
                 Ui.Click(view, layout[0]);
-                Assert.Equal(layout[1], Area(pivot, PivotArea.RowArea));
-                Assert.Equal(layout[2], Area(pivot, PivotArea.ColumnArea));
+                Assert.Equal(layout[1], Ui.Area(pivot, PivotArea.RowArea));
+                Assert.Equal(layout[2], Ui.Area(pivot, PivotArea.ColumnArea));
             }
 
             Ui.Click(view, "Clear Volume");

@@ -95,11 +95,6 @@ namespace Tests
             Assert.Equal(3, sku.SummaryValue);
         }
 
-        static T Editor<T>(View view, string property) where T : Control
-        {
-            return (T)((DetailView)view).GetItems<DevExpress.ExpressApp.Editors.PropertyEditor>().Single(e => e.PropertyName == property).Control;
-        }
-
         /// <summary>Opens the SKU selector from the nested SKU list and acts in it.</summary>
         Promo InSelector(Action<View, Promo> act)
         {
@@ -121,12 +116,12 @@ namespace Tests
             InSelector((view, promo) =>
             {
                 Assert.Equal("SkuSelector_DetailView", view.Id);
-                var promoEdit = Editor<LookupEdit>(view, "Promo");
+                var promoEdit = Ui.Item<LookupEdit>(view, "Promo");
                 Assert.Same(promo, promoEdit.EditValue);
                 Assert.True(promoEdit.Properties.ReadOnly);
-                Assert.Equal("annual promotion", Editor<StringEdit>(view, "PromoDescription").Text);
-                Assert.True(Editor<StringEdit>(view, "PromoDescription").Properties.ReadOnly);
-                Assert.Equal(promo.Companies, Editor<CheckedComboBoxEdit>(view, "Companies").Properties.Items.Select(i => i.Value));
+                Assert.Equal("annual promotion", Ui.Item<StringEdit>(view, "PromoDescription").Text);
+                Assert.True(Ui.Item<StringEdit>(view, "PromoDescription").Properties.ReadOnly);
+                Assert.Equal(promo.Companies, Ui.Item<CheckedComboBoxEdit>(view, "Companies").Properties.Items.Select(i => i.Value));
             });
         }
 
@@ -145,8 +140,8 @@ namespace Tests
             var promo = InSelector((view, p) =>
             {
                 var first = p.PromoSkus.First().Sku;
-                var brands = Editor<CheckedComboBoxEdit>(view, "Brands");
-                var skus = Editor<CheckedComboBoxEdit>(view, "Skus");
+                var brands = Ui.Item<CheckedComboBoxEdit>(view, "Brands");
+                var skus = Ui.Item<CheckedComboBoxEdit>(view, "Skus");
                 Ui.Check(brands, first.Brand.BrandName);
                 Assert.Equal(first.Brand.Skus.OrderBy(s => s.SkuCode), skus.Properties.Items.Select(i => i.Value));
                 Ui.Check(skus, first.SkuCode);
@@ -156,11 +151,11 @@ namespace Tests
                 var newSku = skus.Properties.Items.Select(i => (Sku)i.Value).First(s => s.Brand.BrandName == other && !held.Contains(s.SkuCode));
                 Assert.Equal(new[] { first }, skus.Properties.Items.Where(i => i.CheckState == CheckState.Checked).Select(i => i.Value));
                 Ui.Check(skus, newSku.SkuCode);
-                Ui.Check(Editor<CheckedComboBoxEdit>(view, "Companies"), p.Companies.Select(c => c.Name).ToArray());
-                Ui.Check(Editor<CheckedComboBoxEdit>(view, "VolTypes"), "Base");
-                Editor<DateTimeEdit>(view, "FromDate").DateTime = p.StartDate;
-                Editor<DateTimeEdit>(view, "ToDate").DateTime = p.StartDate.AddDays(1);
-                var value = Editor<DoubleEdit>(view, "Value");
+                Ui.Check(Ui.Item<CheckedComboBoxEdit>(view, "Companies"), p.Companies.Select(c => c.Name).ToArray());
+                Ui.Check(Ui.Item<CheckedComboBoxEdit>(view, "VolTypes"), "Base");
+                Ui.Item<DateTimeEdit>(view, "FromDate").DateTime = p.StartDate;
+                Ui.Item<DateTimeEdit>(view, "ToDate").DateTime = p.StartDate.AddDays(1);
+                var value = Ui.Item<DoubleEdit>(view, "Value");
                 Func<Sku, double> baseOf = s => p.PromoSkus.Single(x => x.Sku == s).Vols.Where(v => v.Date <= p.StartDate.AddDays(1)).Sum(v => v.BaseVol);
 
                 value.Text = "10";
@@ -179,7 +174,7 @@ namespace Tests
                 Ui.Click(view, "Add Percentage");
                 Assert.Equal(60, baseOf(newSku));
 
-                var pivot = (XafPivotGridControl)((DetailView)view).FindItem("PivotGrid").Control;
+                var pivot = Ui.Item<XafPivotGridControl>(view, "PivotGrid");
                 Ui.Click(view, "Sku Total");
                 var rows = Ui.Grid(pivot).Rows.Cast<DataGridViewRow>().ToDictionary(r => (string)r.Cells[0].Value, r => (string)r.Cells[1].Value);
                 Assert.Equal("60.00", rows[newSku.SkuCode]);
@@ -187,8 +182,8 @@ namespace Tests
                 foreach (var layout in Layouts)
                 {
                     Ui.Click(view, layout[0]);
-                    Assert.Equal(layout[1], string.Join(",", pivot.Fields.Where(f => f.Area == PivotArea.RowArea).OrderBy(f => f.AreaIndex).Select(f => f.Caption)));
-                    Assert.Equal(layout[2], string.Join(",", pivot.Fields.Where(f => f.Area == PivotArea.ColumnArea).OrderBy(f => f.AreaIndex).Select(f => f.Caption)));
+                    Assert.Equal(layout[1], Ui.Area(pivot, PivotArea.RowArea));
+                    Assert.Equal(layout[2], Ui.Area(pivot, PivotArea.ColumnArea));
                 }
             });
             Assert.Equal(4, promo.PromoSkus.Count);

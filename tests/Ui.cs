@@ -107,5 +107,11 @@ namespace Tests
         }
 
         public static string Cell(DataGridViewRow row, string column) { return Convert.ToString(row.Cells[column].Value); }
+
+        /// <summary>The captions of the pivot's fields in the area, in their order.</summary>
+        public static string Area(DevExpress.ExpressApp.PivotGrid.Win.XafPivotGridControl pivot, DevExpress.XtraPivotGrid.PivotArea area)
+        {
+            return string.Join(",", pivot.Fields.Where(f => f.Area == area).OrderBy(f => f.AreaIndex).Select(f => f.Caption));
+        }
     }
 }
