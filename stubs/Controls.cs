@@ -467,9 +467,10 @@ namespace DevExpress.ExpressApp.PivotGrid.Win
             var rows = (DataSource as IEnumerable ?? new object[0]).Cast<object>().ToList();
             List<PivotGridField> rowFields = In(PivotArea.RowArea), columnFields = In(PivotArea.ColumnArea), dataFields = In(PivotArea.DataArea);
             Func<object, List<PivotGridField>, object[]> key = (r, fields) => fields.Select(f => f.GroupValue(r)).ToArray();
+            var keyed = rows.Select(r => new { Row = r, RowKey = key(r, rowFields), ColumnKey = key(r, columnFields) }).ToList();
             var comparer = new KeyComparer();
-            var rowKeys = rows.Select(r => key(r, rowFields)).Distinct(comparer).OrderBy(k => k, order).ToList();
-            var columnKeys = rows.Select(r => key(r, columnFields)).Distinct(comparer).OrderBy(k => k, order).ToList();
+            var rowKeys = keyed.Select(x => x.RowKey).Distinct(comparer).OrderBy(k => k, order).ToList();
+            var columnKeys = keyed.Select(x => x.ColumnKey).Distinct(comparer).OrderBy(k => k, order).ToList();
             grid.Rows.Clear();
             grid.Columns.Clear();
             foreach (var f in rowFields) grid.Columns.Add(f.Caption, f.Caption);
@@ -483,11 +484,11 @@ namespace DevExpress.ExpressApp.PivotGrid.Win
             foreach (var r in rowKeys)
             {
                 var cells = r.Select(v => (object)(v is DateTime ? ((DateTime)v).ToString("d", CultureInfo.InvariantCulture) : Convert.ToString(v, CultureInfo.InvariantCulture))).ToList();
-                var inRow = rows.Where(x => comparer.Equals(key(x, rowFields), r)).ToList();
+                var inRow = keyed.Where(x => comparer.Equals(x.RowKey, r)).ToList();
                 foreach (var c in columnKeys)
                     foreach (var f in dataFields)
-                        cells.Add(f.CellFormat.Format(inRow.Where(x => comparer.Equals(key(x, columnFields), c))
-                            .Sum(x => Convert.ToDouble(CriteriaOperator.GetMember(x, f.FieldName) ?? 0.0))));
+                        cells.Add(f.CellFormat.Format(inRow.Where(x => comparer.Equals(x.ColumnKey, c))
+                            .Sum(x => Convert.ToDouble(CriteriaOperator.GetMember(x.Row, f.FieldName) ?? 0.0))));
                 grid.Rows.Add(cells.ToArray());
             }
         }
