@@ -174,7 +174,7 @@ namespace DevExpress.ExpressApp
             navigation.Show(item);
         }
 
-        internal WinWindow ShowListView(Type type)
+        internal void ShowListView(Type type)
         {
             var objectSpace = CreateObjectSpace();
             var view = CreateListView(objectSpace, type, new CollectionSource(objectSpace, type), true);
@@ -190,7 +190,6 @@ namespace DevExpress.ExpressApp
                 grid.RefreshData();
             });
             window.Show();
-            return window;
         }
 
         internal void OpenObject(ListView list, object obj)
@@ -200,7 +199,7 @@ namespace DevExpress.ExpressApp
             ShowDetailView(objectSpace.Session.Query(obj.GetType(), new DevExpress.Data.Filtering.BinaryOperator("Oid", ((BaseObject)obj).Oid)).Single(), list);
         }
 
-        WinWindow ShowDetailView(object obj, ListView list)
+        void ShowDetailView(object obj, ListView list)
         {
             var objectSpace = XPObjectSpace.FindObjectSpaceByObject(obj);
             var view = CreateDetailView(objectSpace, obj, true);
@@ -213,7 +212,6 @@ namespace DevExpress.ExpressApp
             });
             view.AddButton("Close", window.Close);
             window.Show();
-            return window;
         }
 
         internal void NewNestedObject(ListView nested)

@@ -56,12 +56,11 @@ namespace DevExpress.ExpressApp
 
         protected abstract Control CreateContent();
 
-        internal Button AddButton(string caption, Action click)
+        internal void AddButton(string caption, Action click)
         {
             var button = new Button { Text = caption, AutoSize = true };
             button.Click += (s, e) => click();
             Toolbar.Controls.Add(button);
-            return button;
         }
     }
 
