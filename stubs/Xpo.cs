@@ -232,6 +232,7 @@ namespace DevExpress.Xpo
             saving.ForEach(o => o.IsSaving = true);
             try
             {
+                saving.ForEach(o => o.CallOnSaving());
                 foreach (var o in saving)
                 {
                     Record record;
@@ -303,6 +304,8 @@ namespace DevExpress.Xpo
         protected virtual void OnLoaded() { }
         internal void CallOnLoading() { OnLoading(); }
         internal void CallOnLoaded() { OnLoaded(); }
+        protected virtual void OnSaving() { }
+        internal void CallOnSaving() { OnSaving(); }
 
         public void Delete()
         {

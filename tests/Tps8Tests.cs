@@ -95,6 +95,13 @@ namespace Tests
             Assert.Equal(uplift, first.UpliftVol);
             first.UpdateVol(false, VolType.Uplift);
             Assert.Equal(uplift + 1000, first.UpliftVol);
+
+            // A save that changes only the SKU link, reading no total, keeps the stored totals.
+            var relinked = Db.Space(store);
+            var line = relinked.GetObjects<PromoSku>().First();
+            line.Sku = relinked.GetObjects<Sku>().First(s => s != line.Sku);
+            relinked.CommitChanges();
+            Assert.Equal(3 * 200 * 62 + 50.0, relinked.Session.Evaluate<PromoSku>(CriteriaOperator.Parse("Sum(_BaseVol)"), null));
         }
     }
 }

@@ -14,7 +14,7 @@ namespace TPS8.Module.BusinessObjects
 {
     /// <summary>
     /// Promoted product line whose volume totals are sums over its non-deleted period volume rows.
-    /// Totals are stored, but they are cleared on load and worked out again when first read.
+    /// Totals are stored, but they are cleared on load and worked out again when first read or saved.
     /// </summary>
     public class PromoSku : BaseObject
     {
@@ -112,6 +112,18 @@ namespace TPS8.Module.BusinessObjects
              _CannVol = null;
              _ProjectVol = null;
             base.OnLoaded();
+        }
+
+        protected override void OnSaving()
+        {
+            // Totals cleared on load and not read since are summed again, so the save keeps them.
+            if (!_BaseVol.HasValue) UpdateVol(false, VolType.Base);
+            if (!_UpliftVol.HasValue) UpdateVol(false, VolType.Uplift);
+            if (!_PPDVol.HasValue) UpdateVol(false, VolType.PPD);
+            if (!_CannVol.HasValue) UpdateVol(false, VolType.Cann);
+            if (!_ActualVol.HasValue) UpdateVol(false, VolType.Actual);
+            if (!_ProjectVol.HasValue) UpdateVol(false, VolType.Project);
+            base.OnSaving();
         }
       
         [VisibleInListView(false), VisibleInDetailView(false)]

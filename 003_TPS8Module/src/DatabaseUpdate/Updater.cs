@@ -12,6 +12,7 @@ using DevExpress.ExpressApp.Updating;
 using TPS8.Module.BusinessObjects;
 using DevExpress.ExpressApp.Security;
 using System.Collections.Generic;
+using System.Configuration;
 
 namespace TPS8.Module.DatabaseUpdate {
     public class Updater : ModuleUpdater {
@@ -120,22 +121,24 @@ namespace TPS8.Module.DatabaseUpdate {
                 userRole.Name = "UserRole";
             }
 
-            User user0 = base.ObjectSpace.FindObject<User>(new BinaryOperator("UserName", "Admin"));
+            User user0 = base.ObjectSpace.FindObject<User>(new BinaryOperator("UserName", "admin"));
             if (user0 == null) {
                 user0 = base.ObjectSpace.CreateObject<User>();
                 user0.UserName = "admin";
                 user0.Email = "admin@tradeapp.example";
-                // Set a password. If a password is not assigned, the user cannot log in into the application.
-                user0.SetPassword("admin");
+                // Set the password from the AdminPassword setting. If a password is not assigned, the user cannot log in into the application.
+                string adminPassword = ConfigurationManager.AppSettings["AdminPassword"];
+                if (adminPassword != null) user0.SetPassword(adminPassword);
                 user0.Roles.Add(adminRole);
             }
-            User user1 = base.ObjectSpace.FindObject<User>(new BinaryOperator("UserName", "User"));
+            User user1 = base.ObjectSpace.FindObject<User>(new BinaryOperator("UserName", "user"));
             if (user1 == null) {
                 user1 = base.ObjectSpace.CreateObject<User>();
                 user1.UserName = "user";
                 user1.Email = "user@tradeapp.example";
-                // Set a password. If a password is not assigned, the user cannot log in into the application.
-                user1.SetPassword("user");
+                // Set the password from the UserPassword setting. If a password is not assigned, the user cannot log in into the application.
+                string userPassword = ConfigurationManager.AppSettings["UserPassword"];
+                if (userPassword != null) user1.SetPassword(userPassword);
                 user1.Roles.Add(userRole);
             }
             base.ObjectSpace.CommitChanges(); //This line persists created object(s).
