@@ -92,6 +92,12 @@ namespace DevExpress.Persistent.Validation
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RuleCombinationOfPropertiesIsUniqueAttribute : Attribute
+    {
+        public RuleCombinationOfPropertiesIsUniqueAttribute(DefaultContexts context, string targetProperties) { }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RuleCriteriaAttribute : Attribute
     {
         public RuleCriteriaAttribute(string id, DefaultContexts context, string criteria) { }

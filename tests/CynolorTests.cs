@@ -85,6 +85,7 @@ namespace Tests
             Assert.Equal(2, Db.Count<PriceList>(store));
             Assert.Equal(4, Db.Count<PriceListSku>(store));
             Assert.Equal(11, Lookup.FindObjects(os.Session, Scope.sys, "Promotion Cost Type").Count);
+            Assert.Equal(new[] { "Beer", "Dairy" }, Lookup.FindObjects(os.Session, Scope.pub, "Sku Category").Select(l => l.Value).OrderBy(v => v));
             var lookups = Db.Count<Lookup>(store);
             Db.Update(new TPS12Module(), store);
             Assert.Equal(lookups, Db.Count<Lookup>(store));
@@ -121,6 +122,9 @@ namespace Tests
             Assert.Equal(promo.PromotionRevenue - 300, promo.PL);
             promo.PromoVols[0].Uplift = 200;
             Assert.Equal(260, promo.PromotionVolume);
+            promo.PromoVols[2].Sku = sku5;
+            Assert.Equal(1, promo.SkuCount);
+            Assert.Equal(260 * 15.01, promo.PromotionRevenue.Value, 6);
         }
 
         [Fact]
@@ -232,7 +236,7 @@ namespace Tests
             Assert.Null(Sku.FindObject(os.Session, "NONE"));
             Assert.Equal("Yoplait", Lookup.FindObject(os.Session, Scope.any, "Brand", "Yoplait").Value);
             Assert.Null(Lookup.FindObject(os.Session, Scope.sys, "Brand", "Yoplait"));
-            Assert.Equal(new[] { "Budweiser", "Heineken", "Müller", "Yoplait" }, Lookup.FindObjects(os.Session, Scope.pub, "Brand").Select(l => l.Value).Distinct().OrderBy(v => v, StringComparer.Ordinal));
+            Assert.Equal(new[] { "Budweiser", "Heineken", "Müller", "Yoplait" }, Lookup.FindObjects(os.Session, Scope.pub, "Brand").Select(l => l.Value).OrderBy(v => v, StringComparer.Ordinal));
             Assert.Empty(Lookup.FindObjects(os.Session, Scope.any, "Brand"));
         }
 

@@ -116,6 +116,7 @@ namespace CYNOLOR.Module.BusinessObjects
         }
     }
 
+    [RuleCombinationOfPropertiesIsUnique(DefaultContexts.Save, "Sku, PriceList")]
     public class PriceListSku : BaseObject
     { // Inherit from a different class to provide a custom primary key, concurrency and deletion behavior, etc. (http://documentation.devexpress.com/#Xaf/CustomDocument3146).
         public PriceListSku(Session session)
@@ -133,10 +134,10 @@ namespace CYNOLOR.Module.BusinessObjects
         double _ListPrice;
 
         /// <summary>
-        /// DataSourceCriteria only offers active Skus; RuleUniqueValue checks the Sku across all
-        /// list lines, not per price list.
+        /// DataSourceCriteria only offers active Skus; the class rule keeps a Sku unique within its
+        /// price list, so the next period's list can price it again.
         /// </summary>
-        [RuleUniqueValue(DefaultContexts.Save), DataSourceCriteria("IsActive=1"), Index(0)]
+        [DataSourceCriteria("IsActive=1"), Index(0)]
         public Sku Sku
         {
             get { return _Sku; }

@@ -163,7 +163,7 @@ namespace CYNOLOR.Module.BusinessObjects
         [PersistentAlias("_SkuCount")]
         public int? SkuCount { get { if(!IsLoading && !IsSaving && (_SkuCount == null)) UpdateSkuCount(false);   return _SkuCount; } }
 
-        [PersistentAlias("_PromotionDays")]
+        [PersistentAlias("_PromoDays")]
         [ToolTip("Number of Promotion Days")]
         public int? PromotionDays { get { if(!IsLoading && !IsSaving && (_PromoDays == null)) UpdatePromoDays(false); return _PromoDays; } }
 
@@ -398,8 +398,8 @@ namespace CYNOLOR.Module.BusinessObjects
         {
             get
             {
-                // Lines are grouped by a new key object per line, which is then passed to
-                // Trade.FindTrade in RefreshKPI.
+                // Lines are grouped by their customer and sku pair, and each pair is then passed
+                // once to Trade.FindTrade in RefreshKPI.
                 var tuples = from p in PromoVols
                              group p by new CustomerSkuKey<Customer, Sku>(p.Customer, p.Sku) into g select new Tuple<Customer, Sku>(g.Key.Customer, g.Key.Sku);
                 return tuples;
@@ -447,6 +447,15 @@ namespace CYNOLOR.Module.BusinessObjects
             public CustomerSkuKey(C customer, S sku)
             {
                 Customer = customer; Sku = sku;
+            }
+            public override bool Equals(object obj)
+            {
+                var other = obj as CustomerSkuKey<C, S>;
+                return other != null && Equals(Customer, other.Customer) && Equals(Sku, other.Sku);
+            }
+            public override int GetHashCode()
+            {
+                return (Customer == null ? 0 : Customer.GetHashCode()) ^ (Sku == null ? 0 : Sku.GetHashCode());
             }
         }
     }

@@ -49,8 +49,9 @@ namespace CYNOLOR.Module.BusinessObjects {
         protected override void OnLoaded()
         {
             // Dropping the loaded total forces a fresh calculation against current trade and price
-            // data on first access, unless KPIs are frozen.
-            Reset();
+            // data on first access; while KPIs are frozen the stored total is kept.
+            if (_Promo == null || !_Promo.FreezeKPI)
+                Reset();
             base.OnLoaded();
         }
         private void Reset()
@@ -85,8 +86,8 @@ namespace CYNOLOR.Module.BusinessObjects {
             {
                 Promo old = this._Promo;
                 SetPropertyValue<Promo>("Promo", ref _Promo, value);
-                // When the line moves between promotions, only the previous promotion is
-                // refreshed; if there was none, the new one is refreshed instead.
+                // When the line moves between promotions, the previous promotion and the new one
+                // are both refreshed; if there was none, only the new one.
                 if (!IsLoading && !IsSaving && old!=_Promo)
                 {
                     old = old ?? _Promo;
@@ -94,6 +95,11 @@ namespace CYNOLOR.Module.BusinessObjects {
                     {
                         old.UpdateCostTotal(true);
                         old.UpdatePL(true);
+                    }
+                    if (old != _Promo && _Promo != null && !_Promo.FreezeKPI)
+                    {
+                        _Promo.UpdateCostTotal(true);
+                        _Promo.UpdatePL(true);
                     }
                 }
             }

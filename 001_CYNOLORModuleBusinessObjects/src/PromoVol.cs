@@ -53,7 +53,9 @@ namespace CYNOLOR.Module.BusinessObjects {
         }
         protected override void OnLoaded()
         {
-            Reset();
+            // While KPIs are frozen the stored revenue is kept.
+            if (_Promo == null || !_Promo.FreezeKPI)
+                Reset();
             base.OnLoaded();
         }
         private void Reset()
@@ -75,10 +77,16 @@ namespace CYNOLOR.Module.BusinessObjects {
             set
             {
                 SetPropertyValue<Sku>("Sku", ref _Sku, value);
+                // Changing the Sku changes the price, the trade matched and the Sku count, so the
+                // promotion's revenue, sales, counts, costs and P&L are all refreshed.
                 if (!IsLoading && !IsSaving && this._Promo!=null && !_Promo.FreezeKPI)
                 {
+                    _Promo.UpdatePromotionRevenue(true);
                     _Promo.UpdateSalesVolume(true);
                     _Promo.UpdateSalesRevenue(true);
+                    _Promo.UpdateSkuCount(true);
+                    _Promo.UpdateCostTotal(true);
+                    _Promo.UpdatePL(true);
                 }
             }
         }
@@ -113,8 +121,8 @@ namespace CYNOLOR.Module.BusinessObjects {
                 SetPropertyValue<Promo>("Promo", ref _Promo, value);
                 if (!IsLoading && !IsSaving && old != _Promo)
                 {
-                    // When the line moves between promotions, only the previous promotion is
-                    // refreshed, or the new one if there was none.
+                    // When the line moves between promotions, the previous promotion and the new
+                    // one are both refreshed, or only the new one if there was none.
                     old = old ?? _Promo;
                     if (!old.FreezeKPI)
                     { 
@@ -127,6 +135,8 @@ namespace CYNOLOR.Module.BusinessObjects {
                         old.UpdateCostTotal(true);
                         old.UpdatePL(true);
                     }
+                    if (old != _Promo && _Promo != null && !_Promo.FreezeKPI)
+                        _Promo.RefreshKPI();
                 }
             }
         }

@@ -215,11 +215,11 @@ namespace CYNOLOR.Module.BusinessObjects
         {
             get
             {
-                // EvaluateAlias can return null, for example when a price is missing. That case
-                // comes back as 0, so a zero margin may also mean the margin could not be
-                // computed.
+                // EvaluateAlias can return null, for example when a price is missing, and a zero
+                // customer price leaves nothing to divide by. Both come back as 0, so a zero margin
+                // may also mean the margin could not be computed.
                 object tempObject = EvaluateAlias("RetailGrossMargin");
-                if (tempObject != null)
+                if (tempObject != null && _CustomerPrice != 0)
                 {
                     return (double)tempObject;
                 }

@@ -45,10 +45,11 @@ namespace CYNOLOR.Module.DatabaseUpdate {
             // matches the row count only because both inner dimensions are 4 wide.
             for (int k = 0; k < skucatbrd.Length / skucatbrd.Rank; k++)
             {
-                // Repeated names such as "Dairy" and "Heineken" are pending and not yet committed,
-                // so the duplicate check inside CreateLookup may not see them before this commit.
+                // Each row is committed, so the duplicate check inside CreateLookup sees repeated
+                // names such as "Dairy" and "Heineken" from the rows before it.
                 CreateLookup(Scope.pub, "Sku Category", skucatbrd[0, 0, k, 0]);
                 CreateLookup(Scope.pub, "Brand", skucatbrd[0, 0, k, 1]);
+                ObjectSpace.CommitChanges();
             }
             ObjectSpace.CommitChanges();
 
