@@ -185,7 +185,7 @@ namespace DevExpress.ExpressApp.DC
 
 namespace DevExpress.ExpressApp
 {
-    public interface IObjectSpace
+    public interface IObjectSpace : IDisposable
     {
         T CreateObject<T>();
         object CreateObject(Type type);
@@ -244,6 +244,8 @@ namespace DevExpress.ExpressApp.Xpo
         public IList<T> GetObjects<T>() { return Session.Query(typeof(T), null).Cast<T>().ToList(); }
         public void Delete(object obj) { ((XPBaseObject)obj).Delete(); }
         public void CommitChanges() { Session.CommitChanges(); }
+        /// <summary>Drops the session's cached objects.</summary>
+        public void Dispose() { Session.Identity.Clear(); }
 
         public static IObjectSpace FindObjectSpaceByObject(object obj)
         {

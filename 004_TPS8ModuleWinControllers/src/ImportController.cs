@@ -126,6 +126,8 @@ namespace TPS8.Module.Win.Controllers
                             System.Windows.Forms.MessageBox.Show("Import Failed." + Environment.NewLine + ex.Message);
                         }
                     }
+                    frm.Dispose();
+                    os.Dispose();
                 }
                 else
                     base.ShowNavigationItem(args);

@@ -57,6 +57,8 @@ namespace TPS8.Module.Win.Controllers
         protected override void OnDeactivated()
         {
             base.OnDeactivated();
+            if (View.CollectionSource is PropertyCollectionSource)
+                ((PropertyCollectionSource)View.CollectionSource).MasterObjectChanged -= new EventHandler(OnMasterObjectChanged);
         }
 
 		

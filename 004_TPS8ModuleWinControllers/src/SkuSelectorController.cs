@@ -76,7 +76,6 @@ namespace TPS8.Module.Win.Controllers
         {
             InitializeComponent();
             RegisterActions(components);
-            this.ViewControlsCreated += new System.EventHandler(this.OnViewControlsCreated);
         }
 
         /// <summary>
@@ -115,6 +114,7 @@ namespace TPS8.Module.Win.Controllers
         protected override void OnActivated()
         {
             base.OnActivated();
+            this.ViewControlsCreated += new System.EventHandler(this.OnViewControlsCreated);
         }
 
         /// <summary>
@@ -492,9 +492,12 @@ namespace TPS8.Module.Win.Controllers
         protected override void OnDeactivated()
         {
             base.OnDeactivated();
-            // Removes the handler added in the constructor, so a reactivated controller does not
-            // subscribe twice.
+            // Removes the handler added in OnActivated and empties the lists it filled, so a
+            // reactivated controller subscribes once and configures its new view afresh.
             this.ViewControlsCreated -= new System.EventHandler(this.OnViewControlsCreated);
+            dsPromoSkuVols.Clear();
+            PivotGridFieldGroupingList.Clear();
+            PivotGridFieldValueList.Clear();
             // Unsubscribe from previously subscribed events and release other references and resources.
         }
 
