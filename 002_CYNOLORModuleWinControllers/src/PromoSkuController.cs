@@ -231,6 +231,7 @@ namespace CYNOLOR.Module.Win.Controllers
 			base.OnDeactivated();
 			// Removing a new delegate works because delegates compare equal by method and target.
 			View.FindItem("VolumePivotGrid").ControlCreated -= new EventHandler<EventArgs>(VolumePivotGrid_ControlCreated);
+			Promo.KPIChanged -= new PromoKPI_ChangedEventHandler(Promo_KPIChanged);
 		}
 
 		private bool IsValidData(IList<Customer> Customers, IList<Sku> Skus, IList<string> VolumeTypes, DateTime FromDate, DateTime ToDate, string value)
