@@ -40,11 +40,11 @@ namespace TPS8.Module.Win.Controllers
         }
         protected override void ShowNavigationItem(SingleChoiceActionExecuteEventArgs args)
         {
-            // info and col are read from a throwaway object of the import type, which exposes
-            // ColumnInfo and ObjectType as instance properties.
+            // info and targetType are read from a throwaway object of the import type, which
+            // exposes ColumnInfo and ObjectType as instance properties.
             IList<ImportColumn> info = null;
             var found = true;
-            Type col = null;
+            Type targetType = null;
             Type objectType = null;
             if (args.SelectedChoiceActionItem != null && args.SelectedChoiceActionItem.Enabled.ResultValue)
             {
@@ -75,16 +75,15 @@ namespace TPS8.Module.Win.Controllers
                 // controller.
                 if (found)
                 {
-                    var app = Application;
-                    var os = app.CreateObjectSpace();
+                    var os = Application.CreateObjectSpace();
                     // One object is created and reused for every row; its properties are
                     // overwritten per row before CreateObject runs.
                     var item = os.CreateObject(objectType);
                     var createObjectMethod = objectType.GetMethod("CreateObject");
                     var infoProp = objectType.GetProperty("ColumnInfo");
                     info = infoProp.GetValue(item) as IList<ImportColumn>;
-                    var colProp = objectType.GetProperty("ObjectType");
-                    col = colProp.GetValue(item) as System.Type;
+                    var objectTypeProp = objectType.GetProperty("ObjectType");
+                    targetType = objectTypeProp.GetValue(item) as System.Type;
                     var frm = new frmImport(args.SelectedChoiceActionItem.Caption,info);
                     if (DialogResult.OK == frm.ShowDialog())
                     {

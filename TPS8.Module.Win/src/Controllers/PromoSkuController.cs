@@ -67,9 +67,9 @@ namespace TPS8.Module.Win.Controllers
             var os = View.ObjectSpace;
             // The selector is created in the list view's own object space so its Promo reference
             // belongs to the same session.
-            var sl = os.CreateObject<SkuSelector>();
-            sl.Promo = _Promo;
-            e.View = Application.CreateDetailView(os, sl,false);
+            var selector = os.CreateObject<SkuSelector>();
+            selector.Promo = _Promo;
+            e.View = Application.CreateDetailView(os, selector,false);
             // The popup does not commit on accept; any changes stay in the shared object space
             // until the parent view saves.
             e.DialogController.SaveOnAccept = false;

@@ -204,7 +204,7 @@ namespace TPS8.Module.Win.Controllers
 
                     // A fresh holder is made for each editor. Each holder's handler only reads the
                     // one control assigned in its own case.
-                    var Finally_hahahahheheheheheheh = new CheckedEditTooltips();
+                    var tooltips = new CheckedEditTooltips();
                     switch (item.PropertyName)
                     {
                         case "Promo":
@@ -220,37 +220,37 @@ namespace TPS8.Module.Win.Controllers
                             promoDescriptionStringEdit.Properties.ReadOnly = true;
                             continue;
                         case "Brands":
-                            Finally_hahahahheheheheheheh.BrandControl = item.Control as CheckedComboBoxEdit;
+                            tooltips.BrandControl = item.Control as CheckedComboBoxEdit;
                             // Brands are listed by name. Checking one fills the Skus editor
                             // through Brand_EditValueChanged.
-                            Finally_hahahahheheheheheheh.BrandControl.Properties.DataSource = ObjectSpace.GetObjects<Brand>().OrderBy(c => c.BrandName);
-                            Finally_hahahahheheheheheheh.BrandControl.Properties.DropDownRows = 20;
-                            Finally_hahahahheheheheheheh.BrandControl.EditValueChanged += new EventHandler(Brand_EditValueChanged);
-                            Finally_hahahahheheheheheheh.BrandControl.EditValueChanged += new EventHandler(Finally_hahahahheheheheheheh.UpdateBrandTooltip);
+                            tooltips.BrandControl.Properties.DataSource = ObjectSpace.GetObjects<Brand>().OrderBy(c => c.BrandName);
+                            tooltips.BrandControl.Properties.DropDownRows = 20;
+                            tooltips.BrandControl.EditValueChanged += new EventHandler(Brand_EditValueChanged);
+                            tooltips.BrandControl.EditValueChanged += new EventHandler(tooltips.UpdateBrandTooltip);
                             continue;
                         case "Companies":
-                            Finally_hahahahheheheheheheh.CompanyControl = item.Control as CheckedComboBoxEdit;
+                            tooltips.CompanyControl = item.Control as CheckedComboBoxEdit;
                             // Only the promo's own companies can be picked.
-                            Finally_hahahahheheheheheheh.CompanyControl.Properties.DataSource = promo.Companies.ToList();
-                            Finally_hahahahheheheheheheh.CompanyControl.Properties.DropDownRows = 20;
-                            Finally_hahahahheheheheheheh.CompanyControl.EditValueChanged += new EventHandler(Finally_hahahahheheheheheheh.UpdateCompanyTooltip);
+                            tooltips.CompanyControl.Properties.DataSource = promo.Companies.ToList();
+                            tooltips.CompanyControl.Properties.DropDownRows = 20;
+                            tooltips.CompanyControl.EditValueChanged += new EventHandler(tooltips.UpdateCompanyTooltip);
                             continue;
                         case "Skus":
-                            Finally_hahahahheheheheheheh.SkuControl = item.Control as CheckedComboBoxEdit;
+                            tooltips.SkuControl = item.Control as CheckedComboBoxEdit;
                             // At first every Sku is offered, ordered by brand then description.
                             // After any brand change, only Skus of the checked brands are offered.
                             dsSkus = new BindingList<Sku>(ObjectSpace.GetObjects<Sku>().OrderBy(c => c.Brand + c.Description).ToList());
-                            Finally_hahahahheheheheheheh.SkuControl.Properties.DataSource = dsSkus;
-                            Finally_hahahahheheheheheheh.SkuControl.Properties.DropDownRows = 20;
-                            Finally_hahahahheheheheheheh.SkuControl.EditValueChanged += new EventHandler(Finally_hahahahheheheheheheh.UpdateSkuTooltip);
+                            tooltips.SkuControl.Properties.DataSource = dsSkus;
+                            tooltips.SkuControl.Properties.DropDownRows = 20;
+                            tooltips.SkuControl.EditValueChanged += new EventHandler(tooltips.UpdateSkuTooltip);
                             continue;
                         case "VolTypes":
-                            Finally_hahahahheheheheheheh.VolTypeControl = item.Control as CheckedComboBoxEdit;
+                            tooltips.VolTypeControl = item.Control as CheckedComboBoxEdit;
                             // Every VolType value is offered, sorted by its name rather than its
                             // numeric value.
-                            Finally_hahahahheheheheheheh.VolTypeControl.Properties.DataSource = ((VolType[])Enum.GetValues(typeof(VolType))).OrderBy(c => c.ToString());
-                            Finally_hahahahheheheheheheh.VolTypeControl.Properties.DropDownRows = 20;
-                            Finally_hahahahheheheheheheh.VolTypeControl.EditValueChanged += new EventHandler(Finally_hahahahheheheheheheh.UpdateVolTypeTooltip);
+                            tooltips.VolTypeControl.Properties.DataSource = ((VolType[])Enum.GetValues(typeof(VolType))).OrderBy(c => c.ToString());
+                            tooltips.VolTypeControl.Properties.DropDownRows = 20;
+                            tooltips.VolTypeControl.EditValueChanged += new EventHandler(tooltips.UpdateVolTypeTooltip);
                             continue;
                     }
                 }
@@ -265,7 +265,6 @@ namespace TPS8.Module.Win.Controllers
         {
             var skusCc = (View as DetailView).GetItems<PropertyEditor>().Where(c => c.PropertyName == "Skus").First().Control as CheckedComboBoxEdit;
             var brandsCc = (View as DetailView).GetItems<PropertyEditor>().Where(c => c.PropertyName == "Brands").First().Control as CheckedComboBoxEdit;
-            var count = skusCc.Properties.Items.Count;
             var LastCheckedSkus = new List<Sku>();
             foreach (CheckedListBoxItem item in skusCc.Properties.Items)
                 if (item.CheckState == CheckState.Checked)
@@ -311,7 +310,7 @@ namespace TPS8.Module.Win.Controllers
             var value = (double)ValueDoubleEdit.Value;
 
             var os = View.ObjectSpace;
-            PromoSkuVol property = null;
+            PromoSkuVol promoSkuVol = null;
             // A Sku not yet in the promo gets a new PromoSku. That PromoSku cannot have rows yet,
             // so a row is always created for it below.
             var promoSku = promo.PromoSkus.Where(c => c.Sku.Oid == sku.Oid).FirstOrDefault();
@@ -321,25 +320,25 @@ namespace TPS8.Module.Win.Controllers
                 promoSku.Promo = promo;
                 promoSku.Sku = sku;
                 promo.PromoSkus.Add(promoSku);
-                property = null;
+                promoSkuVol = null;
             }
             else
             {
                 // A row is keyed by exact Date and company Oid. A time-of-day part in the date
                 // would not match an existing midnight row.
-                property = promoSku.Vols.Where(c => c.Date == date && c.Company.Oid == company.Oid).FirstOrDefault();
+                promoSkuVol = promoSku.Vols.Where(c => c.Date == date && c.Company.Oid == company.Oid).FirstOrDefault();
             }
 
-            if (property == null)
+            if (promoSkuVol == null)
             {
-                property = os.CreateObject<PromoSkuVol>();
-                property.PromoSku = promoSku;
-                property.Date = date;
-                property.Company = company;
-                promoSku.Vols.Add(property);
+                promoSkuVol = os.CreateObject<PromoSkuVol>();
+                promoSkuVol.PromoSku = promoSku;
+                promoSkuVol.Date = date;
+                promoSkuVol.Company = company;
+                promoSku.Vols.Add(promoSkuVol);
                 // New rows go into the pivot's list as well as the persistent collection.
                 // Otherwise they would not appear until the screen is reopened.
-                dsPromoSkuVols.Add(property);
+                dsPromoSkuVols.Add(promoSkuVol);
             }
 
             // VolType values without a case here leave the row untouched. VolType.Project falls
@@ -347,19 +346,19 @@ namespace TPS8.Module.Win.Controllers
             switch (voltype)
             {
                 case VolType.Actual:
-                    property.ActualVol = calculator(days, property.ActualVol, value);
+                    promoSkuVol.ActualVol = calculator(days, promoSkuVol.ActualVol, value);
                     break;
                 case VolType.Base:
-                    property.BaseVol = calculator(days, property.BaseVol, value);
+                    promoSkuVol.BaseVol = calculator(days, promoSkuVol.BaseVol, value);
                     break;
                 case VolType.Cann:
-                    property.CannVol = calculator(days, property.CannVol, value);
+                    promoSkuVol.CannVol = calculator(days, promoSkuVol.CannVol, value);
                     break;
                 case VolType.PPD:
-                    property.PPDVol = calculator(days, property.PPDVol, value);
+                    promoSkuVol.PPDVol = calculator(days, promoSkuVol.PPDVol, value);
                     break;
                 case VolType.Uplift:
-                    property.UpliftVol = calculator(days, property.UpliftVol, value);
+                    promoSkuVol.UpliftVol = calculator(days, promoSkuVol.UpliftVol, value);
                     break;
             }
         }
@@ -505,7 +504,7 @@ namespace TPS8.Module.Win.Controllers
         {
             // Replaces each day's value with an equal share of the entered total. For example, 100
             // over 10 days gives 10 per day, per company, Sku and type.
-            UpdateValue((days, original, delta) => delta / (double)days);
+            UpdateValue((days, original, delta) => delta / days);
         }
 
         private void AddValue_Execute(object sender, SimpleActionExecuteEventArgs e)
@@ -518,7 +517,7 @@ namespace TPS8.Module.Win.Controllers
         {
             // Raises each day by the entered percentage. For example, 10 on 200 gives 220, and -10
             // gives 180.
-            UpdateValue((days, original, delta) => original * (1 + (double)delta / 100));
+            UpdateValue((days, original, delta) => original * (1 + delta / 100));
         }
 
         private void SetValue_Execute(object sender, SimpleActionExecuteEventArgs e)
