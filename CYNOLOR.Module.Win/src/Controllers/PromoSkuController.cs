@@ -31,7 +31,7 @@ namespace CYNOLOR.Module.Win.Controllers
 		List<PivotGridField> PivotGridFieldGroupingList = new List<PivotGridField>();
 		List<PivotGridField> PivotGridFieldValueList = new List<PivotGridField>();
 		Promo Promo;
-		IObjectSpace ios;
+		IObjectSpace objectSpace;
 		Session session;
 		LabelControl lblMsg;
 		XafPivotGridControl pivotGrid;
@@ -53,8 +53,8 @@ namespace CYNOLOR.Module.Win.Controllers
 			Promo = View.CurrentObject as Promo;
 			// Any change to the promotion's KPIs refreshes the pivot once it exists.
 			Promo.KPIChanged += new PromoKPI_ChangedEventHandler(Promo_KPIChanged);
-			ios = View.ObjectSpace;
-			session = (ios as XPObjectSpace).Session;
+			objectSpace = View.ObjectSpace;
+			session = (objectSpace as XPObjectSpace).Session;
 			dsPromoSkuVols.DataSource = Promo.PromoVols;
 		}
 
@@ -191,7 +191,7 @@ namespace CYNOLOR.Module.Win.Controllers
 		{
 			CheckedComboBoxEdit Brand = View.FindItem("SelectedBrands").Control as CheckedComboBoxEdit;
 			// Values are Guids because the brand list uses Oid as its ValueMember.
-			Guid[] breands = Brand.Properties.Items.Cast<CheckedListBoxItem>().Where(item => item.CheckState == CheckState.Checked)
+			Guid[] brands = Brand.Properties.Items.Cast<CheckedListBoxItem>().Where(item => item.CheckState == CheckState.Checked)
                     .Select(item => (Guid)item.Value).ToArray();
 
 			CheckedComboBoxEdit skuControl = View.FindItem("SelectedSkus").Control as CheckedComboBoxEdit;
@@ -199,7 +199,7 @@ namespace CYNOLOR.Module.Win.Controllers
 			// newly checked brands.
 			skuControl.SetEditValue(string.Empty);
 			// With no brands checked the SKU list becomes empty.
-			skuControl.Properties.DataSource = new XPCollection<Sku>(session, new InOperator("Brand", breands)).Select(c => new { Sku = c, Description = c.Description }).OrderBy(c => c.Description);
+			skuControl.Properties.DataSource = new XPCollection<Sku>(session, new InOperator("Brand", brands)).Select(c => new { Sku = c, Description = c.Description }).OrderBy(c => c.Description);
 			skuControl.Properties.DropDownRows = 20;
 		}
 
@@ -265,7 +265,6 @@ namespace CYNOLOR.Module.Win.Controllers
 			CalcEdit value = View.FindItem("SelectedVolume").Control as CalcEdit;
 			DateTime fd = fromDate.DateTime;
 			DateTime td = toDate.DateTime;
-			double v = (double)value.Value;
 			// Both ends of the range count. From 1 March to 14 March gives 13 + 1 = 14 days. Any
 			// leftover part day in the gap is dropped by the int cast.
 			int days = (int)(td - fd).TotalDays + 1;
@@ -318,7 +317,7 @@ namespace CYNOLOR.Module.Win.Controllers
 			{
                 // The new cell belongs to this view's object space. Assigning Promo ties it to
                 // this promotion.
-                pv = ios.CreateObject<PromoVol>();
+                pv = objectSpace.CreateObject<PromoVol>();
 				pv.Sku = sku;
 				pv.Customer = customer;
 				pv.Date = date;
@@ -333,13 +332,13 @@ namespace CYNOLOR.Module.Win.Controllers
                 {
                    
                     case "Uplift":
-                        pv.Uplift = calculator(days, (double)pv.Uplift, v);
+                        pv.Uplift = calculator(days, pv.Uplift, v);
                         break;
                     case "CANN":
-                        pv.CANN = calculator(days, (double)pv.CANN, v);
+                        pv.CANN = calculator(days, pv.CANN, v);
                         break;
                     case "PPD":
-                        pv.PPD = calculator(days, (double)pv.PPD, v);
+                        pv.PPD = calculator(days, pv.PPD, v);
                         break;
                 }
             }
@@ -465,12 +464,12 @@ namespace CYNOLOR.Module.Win.Controllers
 		{
 			Promo.FreezeKPI = true;
 			// The list is copied first because items are removed from PromoVols inside the loop.
-			List<PromoVol> tmp = Promo.PromoVols.ToList();
-			foreach(PromoVol pv in tmp)
+			List<PromoVol> promoVols = Promo.PromoVols.ToList();
+			foreach(PromoVol pv in promoVols)
 			{
 				// Each cell is deleted in the object space and also removed from the promotion's
 				// collection.
-				ios.Delete(pv);
+				objectSpace.Delete(pv);
 				Promo.PromoVols.Remove(pv);
 			}
 			if (pivotGrid != null)

@@ -20,14 +20,14 @@ namespace CYNOLOR.Module.BusinessObjects {
         /// gives a readable message before the index would reject the row.
         /// </summary>
         [RuleUniqueValue(DefaultContexts.Save)]
-        [Indexed(Unique = true), Index(2), AllowImport(1)]
+        [Indexed(Unique = true), Index(2), AllowImport(ImportUsageType.Allow)]
         public string CustomerCode {
             get { return _CustomerCode; }
             set { SetPropertyValue<string>("CustomerCode", ref _CustomerCode, value); }
         }
 
         string _CustomerName;
-        [Index(3), AllowImport(1)]
+        [Index(3), AllowImport(ImportUsageType.Allow)]
         public string CustomerName {
             get { return _CustomerName; }
             set { SetPropertyValue<string>("CustomerName", ref _CustomerName, value); }
@@ -38,7 +38,7 @@ namespace CYNOLOR.Module.BusinessObjects {
         /// </summary>
         [Index(1)]
         [DataSourceCriteria("Category = 'Customer Type'")]
-        [AllowImport(1)]
+        [AllowImport(ImportUsageType.Allow)]
         public Lookup CustomerType
         {
             get { return _CustomerType; }

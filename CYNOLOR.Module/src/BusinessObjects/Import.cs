@@ -44,9 +44,9 @@ namespace CYNOLOR.Module.BusinessObjects
         /// Captures the object space owning this importer; new target objects are created and
         /// committed through it.
         /// </summary>
-        public ObjectImport(Session session) : base(session) { ios = DevExpress.ExpressApp.Xpo.XPObjectSpace.FindObjectSpaceByObject(this); }
+        public ObjectImport(Session session) : base(session) { objectSpace = DevExpress.ExpressApp.Xpo.XPObjectSpace.FindObjectSpaceByObject(this); }
 
-        DevExpress.ExpressApp.IObjectSpace ios;
+        DevExpress.ExpressApp.IObjectSpace objectSpace;
 
         public override void AfterConstruction()
         {
@@ -68,8 +68,7 @@ namespace CYNOLOR.Module.BusinessObjects
         {
             T obj = FindObject(fieldValues);
             if(obj == null)
-                obj = ios.CreateObject<T>();
-            T newObj = (T)obj;
+                obj = objectSpace.CreateObject<T>();
             foreach (ColumnInfo column in ColumnInfo)
             {
                 PropertyInfo pi = typeof(T).GetProperty(column.PropName, _BindingFlags);
@@ -79,16 +78,16 @@ namespace CYNOLOR.Module.BusinessObjects
                     // swallowed so one bad cell does not stop the row; that property keeps its
                     // previous value.
                     object value = Convert.ChangeType(fieldValues[column.Column], pi.PropertyType);
-                    pi.SetValue(newObj, value);
+                    pi.SetValue(obj, value);
                 }
                 catch (Exception) { }
             }
-            return newObj;
+            return obj;
         }
 
         public virtual void CommitChanges()
         {
-            ios.CommitChanges();
+            objectSpace.CommitChanges();
         }
 
         BindingFlags _BindingFlags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
@@ -159,8 +158,8 @@ namespace CYNOLOR.Module.BusinessObjects
             // First throws if CustomerType is not an import column; a missing lookup value leaves
             // CustomerType null.
             var position = ColumnInfo.Where(c => c.PropName == "CustomerType").First().Column;
-            var field = Lookup.FindObject(Session, Scope.any, "Customer Type", fieldValues[position]);
-            item.CustomerType = field;
+            var customerType = Lookup.FindObject(Session, Scope.any, "Customer Type", fieldValues[position]);
+            item.CustomerType = customerType;
             return item;
         }
     }
@@ -176,8 +175,8 @@ namespace CYNOLOR.Module.BusinessObjects
         {
             Sku item = base.CreateObject(fieldValues);
             var position = ColumnInfo.Where(c => c.PropName == "Brand").First().Column;
-            var field = Lookup.FindObject(Session, Scope.any, (string)"Brand", fieldValues[position]);
-            item.Brand = field;
+            var brand = Lookup.FindObject(Session, Scope.any, "Brand", fieldValues[position]);
+            item.Brand = brand;
             return item;
         }
 
@@ -207,8 +206,8 @@ namespace CYNOLOR.Module.BusinessObjects
             
             int positionCategory = ColumnInfo.Where(c => c.PropName == "Category").First().Column, 
                 positionValue = ColumnInfo.Where(c => c.PropName == "Value").First().Column;
-            var field = Lookup.FindObject(Session, Scope.any, fieldValues[positionCategory], fieldValues[positionValue]);
-            return field;
+            var lookup = Lookup.FindObject(Session, Scope.any, fieldValues[positionCategory], fieldValues[positionValue]);
+            return lookup;
         }
     }
 
@@ -243,10 +242,10 @@ namespace CYNOLOR.Module.BusinessObjects
 
         public override Trade CreateObject(string[] fieldValues)
         {
-            var items = base.CreateObject(fieldValues);
+            var item = base.CreateObject(fieldValues);
             // TradeType is set after base mapping, so it overrides any value from the row.
-            items.TradeType = "Sales";
-            return items;
+            item.TradeType = "Sales";
+            return item;
         }
     }
 
@@ -261,9 +260,9 @@ namespace CYNOLOR.Module.BusinessObjects
         }
         public override Trade CreateObject(string[] fieldValues)
         {
-            var items = base.CreateObject(fieldValues);
-            items.TradeType = "Retail";
-            return items;
+            var item = base.CreateObject(fieldValues);
+            item.TradeType = "Retail";
+            return item;
         }
     }
 
@@ -279,9 +278,9 @@ namespace CYNOLOR.Module.BusinessObjects
 
         public override Trade CreateObject(string[] fieldValues)
         {
-            var items = base.CreateObject(fieldValues);
-            items.TradeType = "Forecast";
-            return items;
+            var item = base.CreateObject(fieldValues);
+            item.TradeType = "Forecast";
+            return item;
         }
     }
 }

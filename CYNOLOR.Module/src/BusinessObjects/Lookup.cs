@@ -36,7 +36,7 @@ namespace CYNOLOR.Module.BusinessObjects
         /// <summary>
         /// category of the lookup
         /// </summary>
-        [VisibleInLookupListView(false), AllowImport(1)]
+        [VisibleInLookupListView(false), AllowImport(ImportUsageType.Allow)]
         public string Category
         {
             get { return _Category; }
@@ -45,7 +45,7 @@ namespace CYNOLOR.Module.BusinessObjects
         /// <summary>
         /// value of the lookup
         /// </summary>
-        [AllowImport(1)]
+        [AllowImport(ImportUsageType.Allow)]
         public string Value
         {
             get { return _Value; }

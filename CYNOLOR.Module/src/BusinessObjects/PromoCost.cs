@@ -178,8 +178,8 @@ namespace CYNOLOR.Module.BusinessObjects {
                         retail = pairs.Join(this._Promo.PromoVols,
                                             p => p.Key,
                                             v => v.Sku,
-                                            (p, v) => new { UnitPirce = p.Value, Vol = v.PromotionVolume })
-                                      .Sum(s => s.Vol == null ? null : s.Vol * s.UnitPirce);
+                                            (p, v) => new { UnitPrice = p.Value, Vol = v.PromotionVolume })
+                                      .Sum(s => s.Vol == null ? null : s.Vol * s.UnitPrice);
                         // Value is a percentage. Example: 5 on revenue 20000 gives Total 1000; a
                         // null revenue leaves Total null and makes the final .Value throw.
                         _Total = this._Value / 100 * retail;
@@ -231,7 +231,7 @@ namespace CYNOLOR.Module.BusinessObjects {
                         // Retail volume is converted per Sku by dividing by
                         // RetailUOM_Per_CustomerUOM. Example: 120 retail units at 12 per customer
                         // unit gives 10.
-                        retail = trades.Sum(p => p.Volume / (double)(p.Sku.RetailUOM_Per_CustomerUOM));
+                        retail = trades.Sum(p => p.Volume / p.Sku.RetailUOM_Per_CustomerUOM);
                         this._Total = this._Value * retail;
                         this._Remark = string.Format("Sales Volume: {0}", retail);
                         break;

@@ -62,7 +62,7 @@ namespace CYNOLOR.Module.BusinessObjects {
         {
             // All derived values are cleared on load so the getters recalculate them.
             // PromotionVolume is never stored, so it must always be rebuilt.
-            _SalesVolume = null; ;
+            _SalesVolume = null;
             _SalesRevenue = null;
             _PromotionRevenue = null;
             _PromotionVolume = null;

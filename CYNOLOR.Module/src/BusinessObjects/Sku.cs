@@ -218,14 +218,14 @@ namespace CYNOLOR.Module.BusinessObjects
                 // EvaluateAlias can return null, for example when a price is missing, and a zero
                 // customer price leaves nothing to divide by. Both come back as 0, so a zero margin
                 // may also mean the margin could not be computed.
-                object tempObject = EvaluateAlias("RetailGrossMargin");
-                if (tempObject != null && _CustomerPrice != 0)
+                object margin = EvaluateAlias("RetailGrossMargin");
+                if (margin != null && _CustomerPrice != 0)
                 {
-                    return (double)tempObject;
+                    return (double)margin;
                 }
                 else
                 {
-                    return (double)0;
+                    return 0;
                 }
             }
         }
