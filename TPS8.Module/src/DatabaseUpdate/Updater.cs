@@ -47,9 +47,9 @@ namespace TPS8.Module.DatabaseUpdate {
         /// each SKU and company.
         /// </summary>
         void CreatePromo() {
-            List<Promo> ls = base.ObjectSpace.GetObjects<Promo>().ToList();
+            List<Promo> promos = base.ObjectSpace.GetObjects<Promo>().ToList();
             // Runs only when no promo exists, so a database with any promo gets no demo.
-            if (ls.Count == 0) {
+            if (promos.Count == 0) {
                 Promo p = base.ObjectSpace.CreateObject<Promo>();
 
                 // The month is not zero-padded, so March gives "M3".
@@ -68,31 +68,31 @@ namespace TPS8.Module.DatabaseUpdate {
                 pterm.Description = "2 Pages leaflet x 3000";
                 p.PromoTerms.Add(pterm);
 
-                List<Company> cs = base.ObjectSpace.GetObjects<Company>().ToList();
+                List<Company> companies = base.ObjectSpace.GetObjects<Company>().ToList();
                 // Needs at least two companies; CreateCompany makes 2 to 20 per channel, so this
                 // holds after it runs.
-                for (int i = 0; i < 2; i++) p.Companies.Add(cs[i]);
+                for (int i = 0; i < 2; i++) p.Companies.Add(companies[i]);
 
-                IList<Sku> lists = base.ObjectSpace.GetObjects<Sku>().ToList();
+                IList<Sku> skus = base.ObjectSpace.GetObjects<Sku>().ToList();
                 // Needs at least three SKUs; CreateSku makes 2 to 9 for each of the 8 brands, so
                 // at least 16 exist.
                 for (int i = 0; i < 3; i++) {
                     PromoSku psku = base.ObjectSpace.CreateObject<PromoSku>();
-                    psku.Sku = lists[i];
+                    psku.Sku = skus[i];
                     p.PromoSkus.Add(psku);
 
                     // Both ends are included, so 31 days; 3 SKUs x 31 days x 2 companies gives 186
                     // volume rows.
                     for (DateTime dt = p.StartDate; dt <= p.EndDate; dt = dt.AddDays(1)) {
                         foreach (Company c in p.Companies) {
-                            PromoSkuVol ps = base.ObjectSpace.CreateObject<PromoSkuVol>();
-                            ps.Company = c;
-                            ps.Date = dt;
+                            PromoSkuVol vol = base.ObjectSpace.CreateObject<PromoSkuVol>();
+                            vol.Company = c;
+                            vol.Date = dt;
                             // The upper bound is exclusive, so uplift is 100 to 999 against a
                             // fixed base of 200.
-                            ps.UpliftVol = rnd.Next(100, 1000);
-                            ps.BaseVol = 200;
-                            psku.Vols.Add(ps);
+                            vol.UpliftVol = rnd.Next(100, 1000);
+                            vol.BaseVol = 200;
+                            psku.Vols.Add(vol);
                         }
                     }
                 }
@@ -148,37 +148,37 @@ namespace TPS8.Module.DatabaseUpdate {
         /// Brands are matched by exact name; existing ones are left as they are.
         /// </summary>
         void CreateBrand() {
-            string[] ss = new string[] { "Kraft", "NesCafe", "白蘭氏", 
+            string[] brandNames = new string[] { "Kraft", "NesCafe", "白蘭氏", 
                 "Mars", "m&m", "Jello", "Campbell's", "Pringles" };
-            foreach (string s in ss) {
-                Brand dsc = base.ObjectSpace.FindObject<Brand>(new BinaryOperator("BrandName", s));
+            foreach (string s in brandNames) {
+                Brand brand = base.ObjectSpace.FindObject<Brand>(new BinaryOperator("BrandName", s));
 
-                if (dsc == null) {
-                    dsc = base.ObjectSpace.CreateObject<Brand>();
-                    dsc.BrandName = s;
+                if (brand == null) {
+                    brand = base.ObjectSpace.CreateObject<Brand>();
+                    brand.BrandName = s;
                 }
             }
             base.ObjectSpace.CommitChanges();
         }
 
         void CreateSku() {
-            var query=base.ObjectSpace.GetObjects<Brand>().ToList();
-            foreach (var i in query) {
+            var brands = base.ObjectSpace.GetObjects<Brand>().ToList();
+            foreach (var brand in brands) {
                 // Quotes are doubled so the apostrophe in "Campbell's" stays inside the criteria
                 // literal. A brand with any SKU code starting with its name gets no new SKUs.
-                Sku sku = base.ObjectSpace.FindObject<Sku>(CriteriaOperator.Parse("SkuCode like '" + i.BrandName.Replace("'", "''") + "%'"));
+                Sku sku = base.ObjectSpace.FindObject<Sku>(CriteriaOperator.Parse("SkuCode like '" + brand.BrandName.Replace("'", "''") + "%'"));
                 if (sku == null) {
                     // Upper bound exclusive: 2 to 9 SKUs per brand.
                     int n = rnd.Next(2, 10);
                     for (int j = 1; j <= n; j++) {
                         // For example "Mars - Sku001"; the three-digit suffix keeps codes sorting
                         // in order up to 999.
-                        string s = string.Format("{0} - Sku{1}", i.BrandName, j.ToString("000"));
-                        Sku sk = base.ObjectSpace.FindObject<Sku>(new BinaryOperator("SkuCode", s));
-                        sk = base.ObjectSpace.CreateObject<Sku>();
-                        sk.Brand = i;
-                        sk.SkuCode = s;
-                        sk.Description = sk.SkuCode;
+                        string skuCode = string.Format("{0} - Sku{1}", brand.BrandName, j.ToString("000"));
+                        Sku newSku = base.ObjectSpace.FindObject<Sku>(new BinaryOperator("SkuCode", skuCode));
+                        newSku = base.ObjectSpace.CreateObject<Sku>();
+                        newSku.Brand = brand;
+                        newSku.SkuCode = skuCode;
+                        newSku.Description = newSku.SkuCode;
                     }
                 }
             }
@@ -230,18 +230,18 @@ namespace TPS8.Module.DatabaseUpdate {
         }
 
         void CreateChannel() {
-            string[] ss = new string[] { "WholeSales", 
+            string[] channelNames = new string[] { "WholeSales", 
                 "Direct Sales", "Retail Sales", "Events", 
                 "On Line Sales", "Mail Order Sales", "Sales Reps/Agents"};
-            foreach (string s in ss) {
-                GroupOperator go = new GroupOperator();
-                go.Operands.Add(new BinaryOperator("Name", s));
-                Channel dsc = base.ObjectSpace.FindObject<Channel>(go);
+            foreach (string s in channelNames) {
+                GroupOperator criteria = new GroupOperator();
+                criteria.Operands.Add(new BinaryOperator("Name", s));
+                Channel channel = base.ObjectSpace.FindObject<Channel>(criteria);
 
-                if (dsc == null) {
-                    dsc = base.ObjectSpace.CreateObject<Channel>();
-                    dsc.Name = s;
-                    dsc.Description = s;
+                if (channel == null) {
+                    channel = base.ObjectSpace.CreateObject<Channel>();
+                    channel.Name = s;
+                    channel.Description = s;
 
                 }
 
@@ -250,20 +250,20 @@ namespace TPS8.Module.DatabaseUpdate {
         }
 
         void CreateCompany() {
-            var query = base.ObjectSpace.GetObjects<Channel>().ToList();
+            var channels = base.ObjectSpace.GetObjects<Channel>().ToList();
 
-            foreach (var i in query) {
+            foreach (var channel in channels) {
                 // The parameter gives a prefix match; any company named after this channel skips
                 // the whole channel.
-                Company cp = base.ObjectSpace.FindObject<Company>(CriteriaOperator.Parse("Name like ?", i.Name + "%"));
-                if (cp == null) {
+                Company company = base.ObjectSpace.FindObject<Company>(CriteriaOperator.Parse("Name like ?", channel.Name + "%"));
+                if (company == null) {
                     // Next gives 1 to 19 and the loop starts at 0, so each channel gets 2 to 20
                     // companies, for example "Events - Company000".
                     int n = rnd.Next(1, 20);
                     for (int j = 0; j <= n; j++) {
                         Company c = base.ObjectSpace.CreateObject<Company>();
-                        c.Name = i.Name + " - Company" + j.ToString("000");
-                        i.Companies.Add(c);
+                        c.Name = channel.Name + " - Company" + j.ToString("000");
+                        channel.Companies.Add(c);
                     }
                 }
 
@@ -320,28 +320,28 @@ namespace TPS8.Module.DatabaseUpdate {
             if (base.ObjectSpace.FindObject<XpoState>(null) == null) {
                 foreach (string s in statuses) {
                     WorkflowStatus wfs = base.ObjectSpace.FindObject<WorkflowStatus>(CriteriaOperator.Parse(string.Format("Status = '{0}'", s)));
-                    XpoState xs = base.ObjectSpace.CreateObject<XpoState>();
-                    xs.Caption = s;
+                    XpoState state = base.ObjectSpace.CreateObject<XpoState>();
+                    state.Caption = s;
                     // The marker links the state to the WorkflowStatus with the same name.
-                    xs.Marker = new MarkerObject(wfs);
+                    state.Marker = new MarkerObject(wfs);
                 }
                 // The machines below find their states by query, which sees committed objects only.
                 base.ObjectSpace.CommitChanges();
             }
 
 
-            XpoStateMachine xsm = base.ObjectSpace.FindObject<XpoStateMachine>(CriteriaOperator.Parse("Name = 'Promo Status'"));
-            if (xsm == null) {
+            XpoStateMachine promoMachine = base.ObjectSpace.FindObject<XpoStateMachine>(CriteriaOperator.Parse("Name = 'Promo Status'"));
+            if (promoMachine == null) {
                 // create default XpoStateMachine for Promo.
-                xsm = base.ObjectSpace.CreateObject<XpoStateMachine>();
-                xsm.Name = "Promo Status";
-                xsm.TargetObjectType = typeof(Promo);
+                promoMachine = base.ObjectSpace.CreateObject<XpoStateMachine>();
+                promoMachine.Name = "Promo Status";
+                promoMachine.TargetObjectType = typeof(Promo);
                 // Promo must expose a "Status" property for the machine to drive.
-                xsm.StatePropertyName = new StringObject("Status");
-                xsm.Active = true;
-                xsm.ExpandActionsInDetailView = true;
+                promoMachine.StatePropertyName = new StringObject("Status");
+                promoMachine.Active = true;
+                promoMachine.ExpandActionsInDetailView = true;
                 
-                string[] cs0 = new string[] { 
+                string[] captions = new string[] { 
                     "Draft",
                     "Approved",
                     "Running",
@@ -352,67 +352,67 @@ namespace TPS8.Module.DatabaseUpdate {
                 };
 
 
-                foreach (string s in cs0) {
+                foreach (string s in captions) {
                     // Each caption must already exist as a state; a missing one leaves state null
                     // and the next line throws.
                     XpoState state = base.ObjectSpace.FindObject<XpoState>(CriteriaOperator.Parse("Caption = '" + s + "'"));
-                    xsm.States.Add(state);
-                    if (state.Caption == "Draft") xsm.StartState = state;
+                    promoMachine.States.Add(state);
+                    if (state.Caption == "Draft") promoMachine.StartState = state;
                 }
 
                 // setup all possible transitions between states.
-                XpoState p0 = xsm.States.First(c => c.Caption == "Draft");
-                XpoState p1 = xsm.States.First(c => c.Caption == "Approved");
-                XpoState p2 = xsm.States.First(c => c.Caption == "Running");
-                XpoState p3 = xsm.States.First(c => c.Caption == "Cancelled");
-                XpoState p4 = xsm.States.First(c => c.Caption == "Completed");
-                XpoState p5 = xsm.States.First(c => c.Caption == "Reviewed");
-                XpoState p6 = xsm.States.First(c => c.Caption == "Archived");
+                XpoState draft = promoMachine.States.First(c => c.Caption == "Draft");
+                XpoState approved = promoMachine.States.First(c => c.Caption == "Approved");
+                XpoState running = promoMachine.States.First(c => c.Caption == "Running");
+                XpoState cancelled = promoMachine.States.First(c => c.Caption == "Cancelled");
+                XpoState completed = promoMachine.States.First(c => c.Caption == "Completed");
+                XpoState reviewed = promoMachine.States.First(c => c.Caption == "Reviewed");
+                XpoState archived = promoMachine.States.First(c => c.Caption == "Archived");
 
                 // Draft to Approved or Cancelled, Approved to Running or Cancelled, Running to
                 // Completed, Completed to Reviewed or Archived, Reviewed and Cancelled to
                 // Archived. Archived has no way out. The last argument numbers the transitions of
                 // each source state.
-                p0.AddTransition(p1, p1.Caption, 0);
-                p0.AddTransition(p3, p3.Caption, 1);
-                p1.AddTransition(p2, p2.Caption, 0);
-                p1.AddTransition(p3, p3.Caption, 1);
-                p2.AddTransition(p4, p4.Caption, 0);
-                p4.AddTransition(p5, p5.Caption, 0);
-                p4.AddTransition(p6, p6.Caption, 1);
-                p5.AddTransition(p6, p6.Caption, 0);
-                p3.AddTransition(p6, p6.Caption, 0);
+                draft.AddTransition(approved, approved.Caption, 0);
+                draft.AddTransition(cancelled, cancelled.Caption, 1);
+                approved.AddTransition(running, running.Caption, 0);
+                approved.AddTransition(cancelled, cancelled.Caption, 1);
+                running.AddTransition(completed, completed.Caption, 0);
+                completed.AddTransition(reviewed, reviewed.Caption, 0);
+                completed.AddTransition(archived, archived.Caption, 1);
+                reviewed.AddTransition(archived, archived.Caption, 0);
+                cancelled.AddTransition(archived, archived.Caption, 0);
 
             }
 
-            XpoStateMachine xsm1 = base.ObjectSpace.FindObject<XpoStateMachine>(CriteriaOperator.Parse("Name = 'Sku Status'"));
-            if (xsm1 == null) {
+            XpoStateMachine skuMachine = base.ObjectSpace.FindObject<XpoStateMachine>(CriteriaOperator.Parse("Name = 'Sku Status'"));
+            if (skuMachine == null) {
                 // create default XpoStateMachine for Sku.
-                xsm1 = base.ObjectSpace.CreateObject<XpoStateMachine>();
-                xsm1.Name = "Sku Status";
-                xsm1.TargetObjectType = typeof(Sku);
-                xsm1.StatePropertyName = new StringObject("Status");
-                xsm1.Active = true;
-                xsm1.ExpandActionsInDetailView = true;
+                skuMachine = base.ObjectSpace.CreateObject<XpoStateMachine>();
+                skuMachine.Name = "Sku Status";
+                skuMachine.TargetObjectType = typeof(Sku);
+                skuMachine.StatePropertyName = new StringObject("Status");
+                skuMachine.Active = true;
+                skuMachine.ExpandActionsInDetailView = true;
                 
-                string[] cs0 = new string[] { 
+                string[] captions = new string[] { 
                     "Active",
                     "Inactive"
                 };
 
-                foreach (string s in cs0) {
+                foreach (string s in captions) {
                     XpoState state = base.ObjectSpace.FindObject<XpoState>(CriteriaOperator.Parse("Caption = '" + s + "'"));
-                    xsm1.States.Add(state);
-                    if (state.Caption == "Active") xsm1.StartState = state;
+                    skuMachine.States.Add(state);
+                    if (state.Caption == "Active") skuMachine.StartState = state;
                 }
 
                 // setup all possible transitions between states.
-                XpoState p0 = xsm1.States.First(c => c.Caption == "Active");
-                XpoState p1 = xsm1.States.First(c => c.Caption == "Inactive");
+                XpoState active = skuMachine.States.First(c => c.Caption == "Active");
+                XpoState inactive = skuMachine.States.First(c => c.Caption == "Inactive");
 
                 // Active and Inactive switch both ways, and new SKUs start Active.
-                p0.AddTransition(p1, p1.Caption, 0);
-                p1.AddTransition(p0, p0.Caption, 0);
+                active.AddTransition(inactive, inactive.Caption, 0);
+                inactive.AddTransition(active, active.Caption, 0);
             }
             // One commit saves both machines and all transitions together.
             base.ObjectSpace.CommitChanges();
