@@ -77,7 +77,7 @@ namespace Tests
         IEnumerable<Tuple<Customer, Sku>> Pairs { get { return new[] { Tuple.Create(whd, sku5) }; } }
 
         [Fact]
-        public void Job1_SeedingCreatesReferenceDataOnce()
+        public void SeedingCreatesReferenceDataOnce()
         {
             Assert.Equal(3, Db.Count<Sku>(store));
             Assert.Equal(3, Db.Count<Customer>(store));
@@ -96,7 +96,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job2_PromotionFiguresFollowLinesAndDates()
+        public void PromotionFiguresFollowLinesAndDates()
         {
             var promo = NewPromo(Jan1, Jan10, Tuple.Create(whd, sku5, 100.0), Tuple.Create(seven, sku5, 50.0), Tuple.Create(whd, sku1, 10.0));
             var kpiChanges = 0;
@@ -128,7 +128,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job2_FiguresAreRecomputedWhenACommittedPromotionIsLoaded()
+        public void FiguresAreRecomputedWhenACommittedPromotionIsLoaded()
         {
             NewPromo(Jan1, Jan10, Tuple.Create(whd, sku5, 100.0));
             os.CommitChanges();
@@ -162,7 +162,7 @@ namespace Tests
         [InlineData(ConditionTypes.RebatePerSales, 2, 2 * 2 * 1055 / 6.0)]
         [InlineData(ConditionTypes.RebatePercentPerRetail, 10, 2 * 588.5)]
         [InlineData(ConditionTypes.RebatePercentPerSales, 10, 2 * 588.5)]
-        public void Job3_CostLineTotalForEachConditionType(string costType, double value, double total)
+        public void CostLineTotalForEachConditionType(string costType, double value, double total)
         {
             var promo = NewPromo(Jan1, Jan10, Tuple.Create(whd, sku5, 100.0), Tuple.Create(seven, sku5, 50.0));
             var cost = os.CreateObject<PromoCost>();
@@ -175,7 +175,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job3_UnknownCostTypeGivesZero()
+        public void UnknownCostTypeGivesZero()
         {
             var promo = NewPromo(Jan1, Jan10);
             var cost = os.CreateObject<PromoCost>();
@@ -186,7 +186,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job4_FindPriceUsesTheListInsideItsDatesOnly()
+        public void FindPriceUsesTheListInsideItsDatesOnly()
         {
             var pl = os.FindObject<PriceList>(CriteriaOperator.Parse("ListName = ?", "PL2015"));
             Assert.Equal(15.01, pl.FindPrice(os.Session, new DateTime(2015, 12, 31), sku5).Value);
@@ -198,7 +198,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job5_TradeFiguresFromStoreAndCache()
+        public void TradeFiguresFromStoreAndCache()
         {
             var sales = new[] { "Sales" };
             var trades = Trade.FindTrade(os.Session, sales, new DateTime(2015, 1, 2), new DateTime(2015, 1, 4), Pairs);
@@ -218,7 +218,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job5_FindTradeSinceDateTakesTheLatestTradeOnOrBeforeTheDate()
+        public void FindTradeSinceDateTakesTheLatestTradeOnOrBeforeTheDate()
         {
             var since = Trade.FindTradeSinceDate(os.Session, new[] { "Sales", "Retail" }, new DateTime(2015, 1, 6), new[] { Tuple.Create(whd, sku5), Tuple.Create(seven, sku1) });
             Assert.Equal(4, since.Count);
@@ -228,7 +228,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job6_Finders()
+        public void Finders()
         {
             Assert.Equal("Wing Hing Distributor (WHD)", whd.ToString());
             Assert.Null(Customer.FindObject(os.Session, "NONE"));
@@ -248,7 +248,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job7_ImportersCreateAndUpdate()
+        public void ImportersCreateAndUpdate()
         {
             var customers = os.CreateObject<ImportCustomer>();
             Assert.Equal(new[] { "CustomerType", "CustomerCode", "CustomerName" }, customers.ColumnInfo.Select(c => c.PropName));
@@ -293,7 +293,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job8_PromoQueryLists()
+        public void PromoQueryLists()
         {
             var promo = NewPromo(Jan1, Jan10, Tuple.Create(whd, sku5, 100.0), Tuple.Create(whd, sku5, 20.0), Tuple.Create(seven, sku1, 5.0));
             var current = NewPromo(DateTime.Today, DateTime.Today.AddDays(3), Tuple.Create(whd, sku1, 7.0));

@@ -18,7 +18,7 @@ namespace Tests
         const string Ns = "CYNOLOR.Module.BusinessObjects.";
 
         [Fact]
-        public void Job17_StartOpensTheNavigationWithBothPartsSeeded()
+        public void StartOpensTheNavigationWithBothPartsSeeded()
         {
             var application = Ui.Start();
             string[] groups = null;
@@ -49,7 +49,7 @@ namespace Tests
         [InlineData("Promo", "PromoCode", null)]
         [InlineData("PriceList", "ListName", "PriceListSkus")]
         [InlineData("Budget", "BudgetName", "BudgetSpends")]
-        public void Job9_ListNewEditSaveAndDelete(string type, string property, string lines)
+        public void ListNewEditSaveAndDelete(string type, string property, string lines)
         {
             var application = Ui.Start();
             var detail = Ui.Click(Ui.Navigate(application, Ns + type).View, "New");
@@ -93,7 +93,7 @@ namespace Tests
         };
 
         [Fact]
-        public void Job10_VolumePlannerOnThePromotionScreen()
+        public void VolumePlannerOnThePromotionScreen()
         {
             var application = Ui.Start();
             var view = Ui.Click(Ui.Navigate(application, Ns + "Promo").View, "New").View;
@@ -159,7 +159,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job10_ValidationNamesEveryEmptyField()
+        public void ValidationNamesEveryEmptyField()
         {
             var application = Ui.Start();
             var view = Ui.Click(Ui.Navigate(application, Ns + "Promo").View, "New").View;

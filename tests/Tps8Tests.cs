@@ -19,7 +19,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job11_SeedingCreatesTheDemoDataOnce()
+        public void SeedingCreatesTheDemoDataOnce()
         {
             var os = Db.Space(store);
             Assert.Equal(2, os.GetObjects<Role>().Count);
@@ -55,7 +55,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job12_PromoSkuTotalsAreSumsOfTheRowsAfterLoad()
+        public void PromoSkuTotalsAreSumsOfTheRowsAfterLoad()
         {
             // Totals stored by one commit are not trusted by the next load.
             var stored = Db.Space(store);

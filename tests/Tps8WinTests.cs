@@ -43,7 +43,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job13_ImportsFromTheNavigation()
+        public void ImportsFromTheNavigation()
         {
             var skus = Ui.Objects(application, typeof(Sku)).Count;
             Assert.Null(Import("SkuImport", "NEW-1\tFirst\tMars", "NEW-2\tSecond\tKraft", "Mars - Sku001\tRenamed\tKraft"));
@@ -66,7 +66,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job13_ABadCellSavesNothingOfThatImport()
+        public void ABadCellSavesNothingOfThatImport()
         {
             var trades = Ui.Objects(application, typeof(Trade)).Count;
             var message = Import("SalesImport", "WHD\tYop-Original XL\t2015-03-01\t6\t3", "WHD\tYop-Original XL\t2015-03-02\tsix\t3");
@@ -82,7 +82,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job14_TheNestedSkuListShowsFooterSummaries()
+        public void TheNestedSkuListShowsFooterSummaries()
         {
             var skus = (Control)OpenDemoPromotion().FindItem("PromoSkus").Control;
             var grid = Ui.Find<XafGridView>(skus);
@@ -111,7 +111,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job15_TheSkuSelectorOpensForThePromotion()
+        public void TheSkuSelectorOpensForThePromotion()
         {
             InSelector((view, promo) =>
             {
@@ -135,7 +135,7 @@ namespace Tests
         };
 
         [Fact]
-        public void Job16_SelectorPlansVolumes()
+        public void SelectorPlansVolumes()
         {
             var promo = InSelector((view, p) =>
             {
