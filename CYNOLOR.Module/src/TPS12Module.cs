@@ -44,7 +44,7 @@ namespace CYNOLOR.Module {
             // Sets Id as the key of PromoQuery; the cast and FindMember must succeed, or this
             // throws during type info setup.
             var typeInfo = typesInfo.FindTypeInfo(typeof(PromoQuery)) as TypeInfo;
-            typeInfo.KeyMember = (typeInfo.FindMember("Id"));
+            typeInfo.KeyMember = typeInfo.FindMember("Id");
         }
 
         #region Component Designer generated code

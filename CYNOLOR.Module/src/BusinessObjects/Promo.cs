@@ -250,33 +250,33 @@ namespace CYNOLOR.Module.BusinessObjects
             if(FreezeKPI)
                 return;
 
-            var value = _CustomerCount;
+            var oldValue = _CustomerCount;
             // Lines without a customer are skipped. Each customer is counted once, however many
             // lines refer to it. With no lines the count is 0.
             _CustomerCount = PromoVols.Where(c => c.Customer != null).GroupBy(c => c.Customer.Oid).Distinct().Count(); 
 
             if(forceChangeEvents)
-                OnChanged("CustomerCount", value, _CustomerCount);
+                OnChanged("CustomerCount", oldValue, _CustomerCount);
         }
         public void UpdateSkuCount(bool forceChangeEvents)
         {
             if(FreezeKPI)
                 return;
 
-            var value = _SkuCount;
+            var oldValue = _SkuCount;
             // Lines without a sku are skipped. Each sku is counted once. With no lines the count
             // is 0.
             _SkuCount = PromoVols.Where(c => c.Sku != null).GroupBy(c => c.Sku.Oid).Distinct().Count(); 
 
             if(forceChangeEvents)
-                OnChanged("SkuCount", value, _SkuCount);
+                OnChanged("SkuCount", oldValue, _SkuCount);
         }
         public void UpdatePromoDays(bool forceChangeEvents)
         {
             if(FreezeKPI)
                 return;
 
-            var value = _PromoDays;
+            var oldValue = _PromoDays;
             // The end date is inclusive. For example, a start on the 1st and an end on the 3rd
             // gives 2 + 1 = 3 days, and equal dates give 1. The cast drops any fractional day from
             // time parts. The date-order rule is checked only on save, so an end date before the
@@ -284,31 +284,31 @@ namespace CYNOLOR.Module.BusinessObjects
             _PromoDays = (int)(EndDate - StartDate).TotalDays + 1;
 
             if(forceChangeEvents)
-                OnChanged("PromotionDays", value, _PromoDays);
+                OnChanged("PromotionDays", oldValue, _PromoDays);
         }
         public void UpdatePromotionVolume(bool forceChangeEvents)
         {
             if(FreezeKPI)
                 return;
 
-            var value = _PromotionVolume;
+            var oldValue = _PromotionVolume;
             // Each line recomputes its own volume, and the promotion sums the results. With no
             // lines the total is 0.
             _PromotionVolume = PromoVols.Sum(c => c.UpdatePromotionVolume(true));
 
             if(forceChangeEvents)
-                OnChanged("PromotionVolume", value, _PromotionVolume);
+                OnChanged("PromotionVolume", oldValue, _PromotionVolume);
         }
         public void UpdatePromotionRevenue(bool forceChangeEvents)
         {
             if(FreezeKPI)
                 return;
 
-            var value = _PromotionRevenue;
+            var oldValue = _PromotionRevenue;
             _PromotionRevenue = PromoVols.Sum(c => c.UpdatePromotionRevenue(true));
 
             if(forceChangeEvents)
-                OnChanged("PromotionRevenue", value, _PromotionRevenue);
+                OnChanged("PromotionRevenue", oldValue, _PromotionRevenue);
 
         }
 
@@ -317,22 +317,22 @@ namespace CYNOLOR.Module.BusinessObjects
             if(FreezeKPI)
                 return;
 
-            var value = _SalesVolume;
+            var oldValue = _SalesVolume;
             _SalesVolume = PromoVols.Sum(c => c.UpdateSalesVolume(true));
 
             if(forceChangeEvents)
-                OnChanged("SalesVolume", value, _SalesVolume);
+                OnChanged("SalesVolume", oldValue, _SalesVolume);
         }
         public void UpdateSalesRevenue(bool forceChangeEvents)
         {
             if(FreezeKPI)
                 return;
 
-            var value = _SalesRevenue;
+            var oldValue = _SalesRevenue;
             _SalesRevenue = PromoVols.Sum(c => c.UpdateSalesRevenue(true));
 
             if(forceChangeEvents)
-                OnChanged("SalesRevenue", value, _SalesRevenue);
+                OnChanged("SalesRevenue", oldValue, _SalesRevenue);
         }
 
         public void UpdateCostTotal(bool forceChangeEvents)
@@ -340,13 +340,13 @@ namespace CYNOLOR.Module.BusinessObjects
             if(FreezeKPI)
                 return;
 
-            var value = _CostTotal;
+            var oldValue = _CostTotal;
             // The caller's flag is passed on to each cost line, unlike the volume sums, which
             // always pass true.
             _CostTotal = PromoCosts.Sum(c => c.UpdateCostTotal(forceChangeEvents));
 
             if(forceChangeEvents)
-                OnChanged("CostTotal", value, _CostTotal);
+                OnChanged("CostTotal", oldValue, _CostTotal);
         }
 
         public void UpdatePL(bool forceChangeEvents)
@@ -354,7 +354,7 @@ namespace CYNOLOR.Module.BusinessObjects
             if(FreezeKPI)
                 return;
 
-            var value = _PL;
+            var oldValue = _PL;
             // These fall back to computing the inputs only when they are null. Otherwise the last
             // cached values are used as they stand. If either input is null, the result is null.
             if(_PromotionRevenue == null)
@@ -364,7 +364,7 @@ namespace CYNOLOR.Module.BusinessObjects
             _PL = _PromotionRevenue - _CostTotal;
 
             if(forceChangeEvents)
-                OnChanged("PL", value, _PL);
+                OnChanged("PL", oldValue, _PL);
         }
         #endregion
 

@@ -32,7 +32,7 @@ namespace CYNOLOR.Module.DatabaseUpdate {
             ObjectSpace.CommitChanges();
 
             // Create Sku Categories and Brands
-            string[,,,] skucatbrd = {
+            string[,,,] categoryBrandSkus = {
             {{{"Dairy","Yoplait","Yop-Original","Yoplat Original"},
              {"Dairy","Yoplait","Yop-Light","Yoplat Light"},
              {"Dairy","Müller","MU_VONS","Müller VONS"},
@@ -43,12 +43,12 @@ namespace CYNOLOR.Module.DatabaseUpdate {
             };
             // Length is 24 and Rank is 4, so this gives 6, one pass per row of the table; it
             // matches the row count only because both inner dimensions are 4 wide.
-            for (int k = 0; k < skucatbrd.Length / skucatbrd.Rank; k++)
+            for (int k = 0; k < categoryBrandSkus.Length / categoryBrandSkus.Rank; k++)
             {
                 // Each row is committed, so the duplicate check inside CreateLookup sees repeated
                 // names such as "Dairy" and "Heineken" from the rows before it.
-                CreateLookup(Scope.pub, "Sku Category", skucatbrd[0, 0, k, 0]);
-                CreateLookup(Scope.pub, "Brand", skucatbrd[0, 0, k, 1]);
+                CreateLookup(Scope.pub, "Sku Category", categoryBrandSkus[0, 0, k, 0]);
+                CreateLookup(Scope.pub, "Brand", categoryBrandSkus[0, 0, k, 1]);
                 ObjectSpace.CommitChanges();
             }
             ObjectSpace.CommitChanges();
@@ -77,9 +77,9 @@ namespace CYNOLOR.Module.DatabaseUpdate {
 
             // With 6 bottles per case, a case at 18.0 works out to 3.0 per bottle against the 6.9
             // retail price.
-            var sku5 = CreateSku(br_Yoplait, cat_SkuCate_Yop, "Yop-Original 6 Packs", "Yoplat Original - 6 Packs", CustomerUom_Case, RetailUom_Bottle, 6.0d, 18.0d, 6.9d, true);
-            var sku1 = CreateSku(br_Yoplait, cat_SkuCate_Yop, "Yop-Original XL", "Yoplat Original - XL", CustomerUom_Case, RetailUom_Bottle, 1.0d, 7.0d, 9.9d, true);
-            var sku2 = CreateSku(br_Yoplait, cat_SkuCate_Yop, "Yop-Original 360ml", "Yoplat Original - 360ml", CustomerUom_Case, RetailUom_Bottle, 1.0d, 7.0d, 9.9d, false);
+            var yopOriginal6Packs = CreateSku(br_Yoplait, cat_SkuCate_Yop, "Yop-Original 6 Packs", "Yoplat Original - 6 Packs", CustomerUom_Case, RetailUom_Bottle, 6.0d, 18.0d, 6.9d, true);
+            var yopOriginalXL = CreateSku(br_Yoplait, cat_SkuCate_Yop, "Yop-Original XL", "Yoplat Original - XL", CustomerUom_Case, RetailUom_Bottle, 1.0d, 7.0d, 9.9d, true);
+            var yopOriginal360ml = CreateSku(br_Yoplait, cat_SkuCate_Yop, "Yop-Original 360ml", "Yoplat Original - 360ml", CustomerUom_Case, RetailUom_Bottle, 1.0d, 7.0d, 9.9d, false);
             ObjectSpace.CommitChanges();
 
 
@@ -99,10 +99,10 @@ namespace CYNOLOR.Module.DatabaseUpdate {
 
             // Create Trade 
             for (int i = 1; i <= 10; i++) {
-                foreach (string ty in new string[] { "Retail", "Sales" }) {
+                foreach (string tradeType in new string[] { "Retail", "Sales" }) {
                     foreach (Customer c in new Customer[] { WHD, cust7_Eleven }) {
-                        foreach(Sku sku in new Sku[]{ sku5, sku1 }){
-                            CreateTrade(ty, c, sku, new DateTime(2015, 1, i), i + 100, i);
+                        foreach(Sku sku in new Sku[]{ yopOriginal6Packs, yopOriginalXL }){
+                            CreateTrade(tradeType, c, sku, new DateTime(2015, 1, i), i + 100, i);
                         }
                     }
                 }
@@ -110,10 +110,10 @@ namespace CYNOLOR.Module.DatabaseUpdate {
             ObjectSpace.CommitChanges();
 
 			CreatePriceList( "PL2014", DateTime.Parse("2014-01-01"), DateTime.Parse("2014-12-31")
-				, new [] {Tuple.Create(sku5, 14.01),Tuple.Create(sku1,14.02)}
+				, new [] {Tuple.Create(yopOriginal6Packs, 14.01),Tuple.Create(yopOriginalXL,14.02)}
 				);
 			CreatePriceList( "PL2015", DateTime.Parse("2015-01-01"), DateTime.Parse("2015-12-31")
-				, new [] { Tuple.Create( sku5, 15.01 ), Tuple.Create( sku1, 15.02 ) }
+				, new [] { Tuple.Create( yopOriginal6Packs, 15.01 ), Tuple.Create( yopOriginalXL, 15.02 ) }
 				);
 			ObjectSpace.CommitChanges();
 		}
