@@ -90,7 +90,7 @@ namespace TPS8.Module.Win.Controllers
                         var result = frm.result;
                         // Only properties carrying ColumnAttribute are filled; each is matched to
                         // the form column whose index equals its ColNo.
-                        var pList = objectType.GetProperties(this._BindingFlags).Where(c => c.GetCustomAttribute<TPS8.Module.BusinessObjects.ColumnAttribute>() != null).ToList();
+                        var columnProperties = objectType.GetProperties(this._BindingFlags).Where(c => c.GetCustomAttribute<TPS8.Module.BusinessObjects.ColumnAttribute>() != null).ToList();
                         try
                         {
                             // result is a rows-by-columns array; with 3 rows and 4 columns,
@@ -99,7 +99,7 @@ namespace TPS8.Module.Win.Controllers
                             {
                                 for (int j = 0; j < result.GetLength(1); j++)
                                 {
-                                    foreach (var p in pList)
+                                    foreach (var p in columnProperties)
                                     {
                                         if (p.GetCustomAttribute<TPS8.Module.BusinessObjects.ColumnAttribute>().ColNo == j)
                                         {
