@@ -174,8 +174,7 @@ namespace TPS8.Module.DatabaseUpdate {
                         // For example "Mars - Sku001"; the three-digit suffix keeps codes sorting
                         // in order up to 999.
                         string skuCode = string.Format("{0} - Sku{1}", brand.BrandName, j.ToString("000"));
-                        Sku newSku = base.ObjectSpace.FindObject<Sku>(new BinaryOperator("SkuCode", skuCode));
-                        newSku = base.ObjectSpace.CreateObject<Sku>();
+                        Sku newSku = base.ObjectSpace.CreateObject<Sku>();
                         newSku.Brand = brand;
                         newSku.SkuCode = skuCode;
                         newSku.Description = newSku.SkuCode;
